@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Base class for platform-specific behaviours.
+/// </summary>
+public class NorvitiaPlatformMonobehaviour : NorvitiaMonoBehaviour
+{
+    public NorvitiaPlatformMonobehaviour() : base()
+    {
+    }
+}
