@@ -40,7 +40,7 @@ public class MenuCategory : MenuBaseBehavior {
 					ySize	= transItem.gameObject.GetComponent<tk2dSlicedSprite>().dimensions.y;
 				}
 				
-				if (Globals.savegame.SetLevelAsCompleted(Globals.gameBehavior.storedCategories[indexCat].categoryID, num) == true) {
+				if (Globals.savegame.SetLevelAsCompleted(Globals.gameBehavior.storedCategories[indexCat].categoryID, num, dontsSetOnlyGet: true) == true) {
 					item.imageStar.SetSprite(idStarImageOn);
 				}
 				else {

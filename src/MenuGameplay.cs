@@ -311,14 +311,15 @@ public class MenuGameplay : MenuBaseBehavior
 
     public override void OnTransitionToEnd(MenuAdminBehavior.MenuType from, MenuAdminBehavior.MenuType to)
     {
-        // A paused timer resumes where it stopped. Otherwise it starts fresh.
+        // A paused timer resumes where it stopped. Otherwise it counts up from the seconds already
+        // set on it (0 for a new puzzle, the saved time for a resumed one).
         if (timerGame.state == Norvitia.KTimer.State.Paused)
         {            
             timerGame.UnPause();
         }
         else
         {
-            timerGame.Start(countUp: false);
+            timerGame.Start(resetTime: false);
         }
 
         // The tutorial takes priority over the hard-level tap tip. At most one of them starts on
@@ -343,7 +344,7 @@ public class MenuGameplay : MenuBaseBehavior
         timerGame.Update();
 
         // The text is changed only when the timer returns a string.
-        var timeString = timerGame.GetClockString(showMinutes: true);
+        var timeString = timerGame.GetClockString(padMinutes: true);
         if (timeString != null)
         {
             textTimer.text = Globals.textManager.GetText("TIMER").Replace("#", timeString);
@@ -822,7 +823,7 @@ public class MenuGameplay : MenuBaseBehavior
         textFinishedTime.color = kTools.RGBA(255, 255, 255, 0);
         textFinishedBestTime.color = kTools.RGBA(255, 255, 255, 0);
 
-        var theTime = timerGame.GetClockString(showTenthSeconds: false);
+        var theTime = timerGame.GetClockString(onlyReturnUpdates: false, includeMilliseconds: false);
         if (theTime != null)
         {
             textFinishedTime.text = Globals.textManager.GetText("YOUR TIME").Replace("#", theTime);
@@ -921,7 +922,7 @@ public class MenuGameplay : MenuBaseBehavior
 
             Globals.returnToGameplayOnClose = true;
 
-            timerGame.Start(countUp: true);
+            timerGame.Start(resetTime: true);
         }
         else if (Globals.gameBehavior.isDailyPuzzle == true)
         {
@@ -954,7 +955,7 @@ public class MenuGameplay : MenuBaseBehavior
                 Globals.gameBehavior.currentPuzzleLevelId++;
                 Globals.gameBehavior.StartNewStoredGame(Globals.gameBehavior.currentPuzzleCategoryId, Globals.gameBehavior.currentPuzzleLevelId);                
 
-                timerGame.Start(countUp: true);
+                timerGame.Start(resetTime: true);
 
                 // The new level starts with the word list scrolled back to its beginning.
                 scrollHelperWordlist.scrollArea.Value = 0;

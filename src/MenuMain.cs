@@ -37,6 +37,7 @@ public class MenuMain : MenuBaseBehavior
     {
         Globals.menuAdminBehavior.SwitchTopMenu(Globals.menuAdminBehavior.topMenuMain);
         Globals.menuAdminBehavior.ShowTopMenu();
+        SetUpgradeButton();
     }
 
     public override void OnTransitionFromEnd(MenuAdminBehavior.MenuType from, MenuAdminBehavior.MenuType to)

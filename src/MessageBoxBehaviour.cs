@@ -55,7 +55,7 @@ public class MessageBoxBehaviour : MonoBehaviour
     /// With dontCloseOnClick, Hide(false) is a no-op and only Hide(true) closes the box. Empty
     /// button labels fall back to the localized OK, YES and NO for those types.
     /// </summary>
-    public void Show(MSGBOX_TYPE theType, string message, string buttonOKConfirm, string buttonCancel, System.Action<MSGBOX_RESULT> doOnComplete, System.Action onClickedOutsideButtons = null, bool dontCloseOnClick=false) {
+    public void Show(MSGBOX_TYPE theType, string message, string buttonOKConfirm, string buttonCancel = "", System.Action<MSGBOX_RESULT> doOnComplete = null, System.Action onClickedOutsideButtons = null, bool dontCloseOnClick=false) {
         MsgBoxType = theType;
         OnComplete = doOnComplete;
         OnClickedOusideButtons = onClickedOutsideButtons;

@@ -410,6 +410,7 @@ public class NorvitiaNetwork : MonoBehaviour
             if (!string.IsNullOrEmpty(optionsFile))
             {
                 OnlineOptions.ProcessText(optionsFile);
+                Globals.adminBehavior.SendMessage("OnOnlineOptionsReturn", true);
             }
 
             // The update check fires once per new value. Because of 19 < updatecheck, only values

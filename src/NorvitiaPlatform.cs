@@ -20,6 +20,8 @@ public class NorvitiaPlatform
         Web = 12,
         WindowsUniversal = 15,
         AmazonUnderground = 16,
+        WebGL = 17,
+        MacSteam = 18,
         None = 100,
     }
 

@@ -47,7 +47,7 @@ public class NorvitiaSave
 		Globals.saveManager.AddSavegameItem( new SavegameItem(key,value), SaveType.Local);
 	}
 	
-	public static int GetInt( string key, int defaultValue,  SaveType saveType, OverwriteWith overwritewWith)
+	public static int GetInt( string key, int defaultValue = 0,  SaveType saveType = SaveType.Local, OverwriteWith overwritewWith = OverwriteWith.CurrentSavetype)
 	{
 		SavegameItem item = null;
 		int value = defaultValue;
@@ -119,7 +119,7 @@ public class NorvitiaSave
 		}
 	}
 	
-	public static float GetFloat( string key, float defaultValue,  SaveType saveType, OverwriteWith overwritewWith)
+	public static float GetFloat( string key, float defaultValue = 0,  SaveType saveType = SaveType.Local, OverwriteWith overwritewWith = OverwriteWith.CurrentSavetype)
 	{
 		SavegameItem item = null;
 		float value = defaultValue;
@@ -194,7 +194,7 @@ public class NorvitiaSave
 		}
 	}
 	
-	public static string GetString( string key, string defaultValue,  SaveType saveType, Func< string, string, string> SpecialMergeFunction=null)
+	public static string GetString( string key, string defaultValue,  SaveType saveType = SaveType.Local, Func< string, string, string> SpecialMergeFunction=null)
 	{
 		SavegameItem item = null;
 		string value = defaultValue;
@@ -254,7 +254,7 @@ public class NorvitiaSave
 		return localValue;
 	}
 	
-	public static bool GetBool( string key, bool defaultValue,  SaveType saveType, OverwriteWith overwritewWith)
+	public static bool GetBool( string key, bool defaultValue = false,  SaveType saveType = SaveType.Local, OverwriteWith overwritewWith = OverwriteWith.CurrentSavetype)
 	{
 		SavegameItem item = null;
 		bool value = defaultValue;

@@ -45,7 +45,7 @@ namespace Norvitia
 	    {
 	        return new UnityEngine.Color(r/255f, g/255f, b/255f, a/255f);
 	    }	
-		public static bool IsValidString(string theString, int minimumLength = 0)
+		public static bool IsValidString(this string theString, int minimumLength = 0)
 		{
 			// Whitespace-only strings count as invalid before the length check is applied.
 			if (string.IsNullOrEmpty (theString) || theString.Trim ().Length == 0)
@@ -91,7 +91,7 @@ namespace Norvitia
 		    int temp;
 		    return Int32.TryParse(number, out temp);		
 		}
-	    public static int TryParseInt(string str, int defaultValue)
+	    public static int TryParseInt(this string str, int defaultValue)
 	    {
 	        try
 	        {

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Keeps the house interstitial entries from the online feed, one per line.
+/// </summary>
+public class NorvitiaAdInterstitial : NorvitiaMonoBehaviour
+{
+    public List<string> entries = new List<string>();
+
+    public void ProcessTextFile(string fileContents)
+    {
+        entries = new List<string>(fileContents.Replace("\r", string.Empty).Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
+        Debug.Log("NorvitiaAdInterstitial: " + entries.Count + " entries");
+    }
+}

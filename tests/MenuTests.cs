@@ -1,0 +1,163 @@
+using Prime31;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class MenuTests
+{
+    static MenuAdminBehavior.MenuType Menu
+    {
+        get { return Globals.menuAdminBehavior.currentMenu; }
+    }
+
+    static void LaunchToMainMenu()
+    {
+        TestGame.NewUser();
+        TestGame.Launch();
+        TestGame.Tap("ButtonSolve");
+        TestGame.Tap("ButtonMenu");
+    }
+
+    [Fact]
+    public void FirstLaunchPlaysTheTutorialAndALaterLaunchOpensTheMainMenu()
+    {
+        TestGame.NewUser();
+        TestGame.Launch();
+        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, Menu);
+        Assert.Equal(0, Globals.gameBehavior.currentPuzzleCategoryId);
+        Assert.True(Globals.gameBehavior.showTutorial > 0);
+        Assert.Contains("NorvitiaPlatform", TestGame.log.ToString());
+        Assert.Equal(3, EtceteraAndroid.scheduledNotifications.Count);
+
+        TestGame.Tap("ButtonSolve");
+        TestGame.Tap("ButtonMenu");
+        TestGame.Relaunch();
+        Assert.Equal(MenuAdminBehavior.MenuType.Main, Menu);
+        Assert.DoesNotContain("NorvitiaPlatform", TestGame.log.ToString());
+        Assert.Contains("notification 1 cancelled", TestGame.log.ToString());
+        Assert.Equal(3, EtceteraAndroid.scheduledNotifications.Count);
+    }
+
+    [Fact]
+    public void LanguageChangeAsksOnceAndRelabelsTheGame()
+    {
+        LaunchToMainMenu();
+        TestGame.Tap("MenuButtonOptions");
+        tk2dTextMesh heading = TextManager.ListLocalizeText.Find(t => t.TextID == "OPTIONS").GetComponent<tk2dTextMesh>();
+        Assert.Equal("Options", heading.text);
+
+        TestGame.Tap("ButtonLanguageNext");
+        Assert.True(Globals.messageBoxBehavior.isActive);
+        TestGame.Tap("ButtonConfirm");
+        Assert.Equal(2, Globals.savegame.langId);
+        Assert.Equal("Norsk", Globals.menuOptions.textLanguage.text);
+        Assert.NotEqual("Options", heading.text);
+
+        TestGame.Tap("ButtonLanguageNext");
+        Assert.False(Globals.messageBoxBehavior.isActive);
+        Assert.Equal(1, Globals.savegame.langId);
+        Assert.Equal("Options", heading.text);
+    }
+
+    [Fact]
+    public void ResetAndHelpAskFirst()
+    {
+        LaunchToMainMenu();
+        Assert.True(Globals.savegame.SetLevelAsCompleted("PZ ANIMALS", 0, true));
+        TestGame.Tap("MenuButtonOptions");
+
+        TestGame.Tap("ButtonResetPuzzles");
+        TestGame.Tap("ButtonCancel");
+        Assert.True(Globals.savegame.SetLevelAsCompleted("PZ ANIMALS", 0, true));
+        TestGame.Tap("ButtonResetPuzzles");
+        TestGame.Tap("ButtonConfirm");
+        Assert.False(Globals.savegame.SetLevelAsCompleted("PZ ANIMALS", 0, true));
+
+        TestGame.Tap("Options/ButtonHelp");
+        Assert.DoesNotContain("OpenURL", TestGame.log.ToString());
+        TestGame.Tap("ButtonConfirm");
+        Assert.Contains("OpenURL: http://www.games.example/wordsearchepic/faq.php", TestGame.log.ToString());
+
+        TestGame.Tap("ButtonCredits");
+        Assert.Equal(MenuAdminBehavior.MenuType.Credits, Menu);
+        TestGame.Tap("MenuButtonBack");
+        Assert.Equal(MenuAdminBehavior.MenuType.Options, Menu);
+    }
+
+    [Fact]
+    public void GoalsScreenListsEveryGoal()
+    {
+        LaunchToMainMenu();
+        TestGame.Tap("MenuButtonOptions");
+        TestGame.Tap("ButtonGoals");
+        Assert.Equal(MenuAdminBehavior.MenuType.Goals, Menu);
+
+        Goal winThree = Globals.goalBehavior.GetGoal("WIN 3 PUZZLES");
+        Assert.Equal("Complete 3 puzzles", winThree.goalItem.textGoalDescription.text);
+        Assert.Equal("1 / 3", winThree.goalItem.textGoalProgress.text);
+        Assert.Contains("2", winThree.goalItem.textGoalReward.text);
+        foreach (Goal goal in Globals.goalBehavior.goals)
+        {
+            Assert.NotEqual(string.Empty, goal.goalItem.textGoalDescription.text);
+            Assert.DoesNotContain("#", goal.goalItem.textGoalDescription.text);
+        }
+
+        TestGame.Key(KeyCode.Escape);
+        Assert.Equal(MenuAdminBehavior.MenuType.Options, Menu);
+    }
+
+    [Fact]
+    public void UpgradeFailsUnpaidAndUnlocksAPaidPack()
+    {
+        LaunchToMainMenu();
+        TestGame.Tap("MenuButtonUpgrade");
+        Assert.Equal("Buy $1.99", Globals.menuUpgrade.textBuyButton1.text);
+
+        TestGame.Tap("ButtonBuyPack1");
+        Assert.True(Globals.messageBoxBehavior.isActive);
+        Assert.StartsWith("Purchase failed", Globals.messageBoxBehavior.textMessage.text);
+        TestGame.Tap("ButtonOK");
+        Assert.False(Globals.savegame.pack1);
+
+        UnityPurchasing.MarkPaidForTest(NorvitiaIapSystem.ITEM_PACK1);
+        TestGame.Tap("ButtonBuyPack1");
+        Assert.True(Globals.savegame.pack1);
+        Assert.False(Globals.savegame.pack2);
+        Assert.True(Globals.savegame.xeno);
+        Assert.False(NorvitiaAdSystem.Instance.isShowingBanner);
+        Assert.False(Globals.menuPuzzles.hasMadeMenu);
+        TestGame.Tap("ButtonOK");
+        Assert.Equal(MenuAdminBehavior.MenuType.Main, Menu);
+    }
+
+    [Fact]
+    public void EscapeGoesBackAndQuitsFromTheMainMenu()
+    {
+        LaunchToMainMenu();
+        TestGame.Tap("MenuButtonOptions");
+        TestGame.Key(KeyCode.Escape);
+        Assert.Equal(MenuAdminBehavior.MenuType.Main, Menu);
+        Assert.False(Player.HasQuit);
+        TestGame.Key(KeyCode.Escape);
+        Assert.True(Player.HasQuit);
+    }
+
+    [Fact]
+    public void BannerShowsOnMenusOnlyForPlayersWhoGetAds()
+    {
+        LaunchToMainMenu();
+        Globals.savegame.groupShowAds = 1;
+        TestGame.Tap("MenuButtonOptions");
+        Assert.True(NorvitiaAdSystem.Instance.isShowingBanner);
+        TestGame.Tap("MenuButtonPuzzles");
+        Globals.menuPuzzles.itemDailyPuzzle.uiItem.Tap();
+        Player.Run(1f);
+        Assert.False(NorvitiaAdSystem.Instance.isShowingBanner);
+
+        TestGame.Tap("ButtonMenu");
+        Assert.True(NorvitiaAdSystem.Instance.isShowingBanner);
+        Globals.savegame.groupShowAds = 0;
+        TestGame.Tap("MenuButtonOptions");
+        Assert.False(NorvitiaAdSystem.Instance.isShowingBanner);
+    }
+}
