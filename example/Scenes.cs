@@ -545,7 +545,7 @@ public static class Scenes
 
     static GameObject Prefab(string name)
     {
-        return Player.Prefab(Root(name));
+        return Player.Prefab(new GameObject(name));
     }
 
     static GameObject Child(string name, Transform parent)

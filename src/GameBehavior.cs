@@ -966,8 +966,10 @@ public class GameBehavior : NorvitiaMonoBehaviour
         isPuzzleStateFinished = true;
         isSelecting = false;
         highlightImage.gameObject.SetActive(false);
+        // A finished puzzle ends the tutorial, so a later start doesn't play it again.
         TutorialHide();
         showTutorial = 0;
+        save.hasShownTutorial = true;
 
         Globals.menuGameplay.EndTimer();
         int seconds = Globals.menuGameplay.GetTimerSeconds();

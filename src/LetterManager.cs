@@ -60,9 +60,9 @@ public class LetterManager
         float startX = 0;
         float startY = 0;
 
-        // Custom size 0 centres an 8-cell-wide board: with width 640 the offset is (640 - 8 *
+        // The small custom game centres an 8-cell-wide board: with width 640 the offset is (640 - 8 *
         // 58.18) / 2, about 87.
-        if (Globals.gameBehavior.isCustomGame && Globals.savegame.customGameSize == 0)
+        if (Globals.gameBehavior.isSmallGame)
         {
             startX = (Globals.norvitiaPlatform.OriginalScreenWidth - (8 * gameGameAreaInner)) / 2;
             // Uses the width for Y too, so the vertical offset matches the horizontal one.

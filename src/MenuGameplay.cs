@@ -737,10 +737,10 @@ public class MenuGameplay : MenuBaseBehavior
 
         // Example: starting at Value 0.2 with distance 0.5 gives destination 0.7. At 60 fps the
         // first frame keeps time ≈ 0.983, so distance becomes ≈ 0.49 and Value ≈ 0.21. The product
-        // keeps shrinking from there.
+        // keeps shrinking until time runs out after one second, with the list at the destination.
         float destination = scrollHelperWordlist.scrollArea.Value + distance;
         float time = 1.0f;
-        while (Mathf.Abs(distance) > 0)
+        while (time > 0)
         {
             time -= Time.deltaTime;
             distance = distance * time;
