@@ -36,17 +36,14 @@ public class FeedTests
     }
 
     /// <summary>
-    /// Solves the running puzzle, then starts the next custom game from the gameplay menu; after the
-    /// last one the finished puzzle stays on screen long enough for a rate box to appear.
+    /// Starts a custom game from the gameplay menu and solves it, count times; the last finished
+    /// puzzle then stays on screen long enough for a rate box to appear.
     /// </summary>
-    static void FinishPuzzles(int count)
+    static void FinishNewPuzzles(int count)
     {
         for (int i = 0; i < count; i++)
         {
-            if (i > 0)
-            {
-                TestGame.Tap("ButtonGenerate");
-            }
+            TestGame.Tap("ButtonGenerate");
             TestGame.Tap("ButtonSolve");
         }
         Player.Run(1.5f);
@@ -121,19 +118,21 @@ public class FeedTests
     {
         NewUserWithFeed("[options]\nshowrating=1;\n");
         TestGame.Launch();
-        FinishPuzzles(5);
+        TestGame.Tap("ButtonSolve");
+        FinishNewPuzzles(4);
         Assert.False(Box.isActive);
-        TestGame.Tap("ButtonGenerate");
-        FinishPuzzles(1);
+        FinishNewPuzzles(1);
         Assert.True(RateBoxShown);
 
         TestGame.Tap("ButtonRateMaybe");
         Assert.False(Box.isActive);
-        FinishPuzzles(6);
+        FinishNewPuzzles(5);
+        Assert.False(Box.isActive);
+        FinishNewPuzzles(1);
         Assert.True(RateBoxShown);
 
         TestGame.Tap("ButtonRateNo");
-        FinishPuzzles(7);
+        FinishNewPuzzles(7);
         Assert.False(Box.isActive);
 
         // Yes unlocks the type-1 category in the already built puzzle list.
@@ -145,7 +144,8 @@ public class FeedTests
         Assert.False(PuzzleListShows("PZ BIRDS"));
         TestGame.Tap("MenuButtonCustom");
         TestGame.Tap("Custom/ButtonPlay");
-        FinishPuzzles(5);
+        TestGame.Tap("ButtonSolve");
+        FinishNewPuzzles(4);
         Assert.True(RateBoxShown);
 
         TestGame.Tap("ButtonRateYes");

@@ -85,9 +85,15 @@ public class MenuTests
     }
 
     [Fact]
-    public void GoalsScreenListsEveryGoal()
+    public void GoalsShowABannerWhenReachedAndAreListedOnTheGoalsScreen()
     {
-        LaunchToMainMenu();
+        TestGame.NewUser();
+        TestGame.Launch();
+        TestGame.Tap("ButtonSolve");
+        Assert.True(Globals.goalBehavior.transBannersToShow.gameObject.activeSelf);
+        Assert.Equal("Complete a puzzle in under 1 minute(s)", Globals.goalBehavior.textBannerDescription.text);
+        Assert.Equal(1 + Globals.goalBehavior.GetGoal("COMPLETE PUZZLE UNDER X MIN").starReward, Globals.savegame.score);
+        TestGame.Tap("ButtonMenu");
         TestGame.Tap("MenuButtonOptions");
         TestGame.Tap("ButtonGoals");
         Assert.Equal(MenuAdminBehavior.MenuType.Goals, Menu);
@@ -128,6 +134,27 @@ public class MenuTests
         Assert.False(Globals.menuPuzzles.hasMadeMenu);
         TestGame.Tap("ButtonOK");
         Assert.Equal(MenuAdminBehavior.MenuType.Main, Menu);
+    }
+
+    [Fact]
+    public void RestoreOnIosFindsOnlyPaidPacks()
+    {
+        TestGame.NewUser();
+        TestGame.Launch(NorvitiaPlatform.PlatformType.iOS);
+        TestGame.Tap("ButtonSolve");
+        TestGame.Tap("ButtonMenu");
+        TestGame.Tap("MenuButtonUpgrade");
+        Assert.True(Globals.menuUpgrade.goButtonRestore.activeSelf);
+
+        TestGame.Tap("ButtonRestore");
+        Assert.Equal("No purchases to restore were found.", Globals.messageBoxBehavior.textMessage.text);
+        TestGame.Tap("ButtonOK");
+        Assert.False(Globals.savegame.pack2);
+
+        UnityPurchasing.MarkPaidForTest(NorvitiaIapSystem.ITEM_PACK2);
+        TestGame.Tap("ButtonRestore");
+        Assert.True(Globals.savegame.pack2);
+        Assert.False(Globals.savegame.pack1);
     }
 
     [Fact]

@@ -21,17 +21,18 @@ static class TestGame
     {
         Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "wse-test-" + Guid.NewGuid().ToString("N") + ".json"));
         Environment.SetEnvironmentVariable("UNITY_WWW_ROOT", null);
-        NorvitiaPlatform.platformType = NorvitiaPlatform.PlatformType.GooglePlay;
     }
 
     /// <summary>
-    /// Starts the game as the start does and lets it boot; the log of this launch is kept.
+    /// Starts the game as the start does (a build for the given platform) and lets it boot; the log
+    /// of this launch is kept.
     /// </summary>
-    public static void Launch()
+    public static void Launch(NorvitiaPlatform.PlatformType platform = NorvitiaPlatform.PlatformType.GooglePlay)
     {
         log = new StringWriter();
         Console.SetOut(log);
         Scenes.Start();
+        NorvitiaPlatform.platformType = platform;
         Player.Run(2f);
     }
 
