@@ -410,7 +410,6 @@ public class NorvitiaNetwork : MonoBehaviour
             if (!string.IsNullOrEmpty(optionsFile))
             {
                 OnlineOptions.ProcessText(optionsFile);
-                Globals.adminBehavior.SendMessage("OnOnlineOptionsReturn", true);
             }
 
             // The update check fires once per new value. Because of 19 < updatecheck, only values
@@ -421,6 +420,9 @@ public class NorvitiaNetwork : MonoBehaviour
 
                 Globals.messageBoxBehavior.Show(MessageBoxBehaviour.MSGBOX_TYPE.OK, Globals.textManager.GetText("MESSAGE NEW UPDATE", ""), Globals.textManager.GetText("OK", ""), "", null, null, false);
             }
+
+            // The forced-update check comes after the update message, so its box is the one left open.
+            Globals.adminBehavior.SendMessage("OnOnlineOptionsReturn", !string.IsNullOrEmpty(optionsFile));
 
             // Do ad feed gathering
             // Get count of activity done

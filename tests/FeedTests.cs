@@ -104,7 +104,8 @@ public class FeedTests
         TestGame.Launch();
         Assert.False(Box.isActive);
 
-        WriteFeed("[options]\nforceUpdateVersion=19;\n");
+        // The new-version message of the same feed doesn't replace the forced update.
+        WriteFeed("[options]\nforceUpdateVersion=19;updatecheck=20;\n");
         TestGame.Relaunch();
         Assert.True(Box.isActive);
         Assert.Equal(Globals.textManager.GetText("MUST UPGRADE GAME"), Box.textMessage.text);
@@ -135,17 +136,21 @@ public class FeedTests
         FinishNewPuzzles(7);
         Assert.False(Box.isActive);
 
-        // Yes unlocks the type-1 category in the already built puzzle list.
-        NewUserWithFeed("[options]\nshowrating=1;\n");
+        // Without showrating=1 the puzzles count but no box shows; once the feed sends it, the next
+        // one asks. Yes unlocks the type-1 category in the already built puzzle list.
+        NewUserWithFeed("[options]\nshowrating=0;\n");
         TestGame.Launch();
         TestGame.Tap("ButtonSolve");
-        TestGame.Tap("ButtonMenu");
+        FinishNewPuzzles(5);
+        Assert.False(Box.isActive);
+        WriteFeed("[options]\nshowrating=1;\n");
+        TestGame.Relaunch();
         TestGame.Tap("MenuButtonPuzzles");
         Assert.False(PuzzleListShows("PZ BIRDS"));
         TestGame.Tap("MenuButtonCustom");
         TestGame.Tap("Custom/ButtonPlay");
         TestGame.Tap("ButtonSolve");
-        FinishNewPuzzles(4);
+        Player.Run(1.5f);
         Assert.True(RateBoxShown);
 
         TestGame.Tap("ButtonRateYes");

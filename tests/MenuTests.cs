@@ -5,25 +5,12 @@ using Xunit;
 
 public class MenuTests
 {
-    static MenuAdminBehavior.MenuType Menu
-    {
-        get { return Globals.menuAdminBehavior.currentMenu; }
-    }
-
-    static void LaunchToMainMenu()
-    {
-        TestGame.NewUser();
-        TestGame.Launch();
-        TestGame.Tap("ButtonSolve");
-        TestGame.Tap("ButtonMenu");
-    }
-
     [Fact]
     public void FirstLaunchPlaysTheTutorialAndALaterLaunchOpensTheMainMenu()
     {
         TestGame.NewUser();
         TestGame.Launch();
-        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, TestGame.Menu);
         Assert.Equal(0, Globals.gameBehavior.currentPuzzleCategoryId);
         Assert.True(Globals.gameBehavior.showTutorial > 0);
         Assert.Contains("NorvitiaPlatform", TestGame.log.ToString());
@@ -32,7 +19,7 @@ public class MenuTests
         TestGame.Tap("ButtonSolve");
         TestGame.Tap("ButtonMenu");
         TestGame.Relaunch();
-        Assert.Equal(MenuAdminBehavior.MenuType.Main, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Main, TestGame.Menu);
         Assert.DoesNotContain("NorvitiaPlatform", TestGame.log.ToString());
         Assert.Contains("notification 1 cancelled", TestGame.log.ToString());
         Assert.Equal(3, EtceteraAndroid.scheduledNotifications.Count);
@@ -41,7 +28,7 @@ public class MenuTests
     [Fact]
     public void LanguageChangeAsksOnceAndRelabelsTheGame()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("MenuButtonOptions");
         tk2dTextMesh heading = TextManager.ListLocalizeText.Find(t => t.TextID == "OPTIONS").GetComponent<tk2dTextMesh>();
         Assert.Equal("Options", heading.text);
@@ -62,7 +49,7 @@ public class MenuTests
     [Fact]
     public void ResetAndHelpAskFirst()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         Assert.True(Globals.savegame.SetLevelAsCompleted("PZ ANIMALS", 0, true));
         TestGame.Tap("MenuButtonOptions");
 
@@ -79,9 +66,9 @@ public class MenuTests
         Assert.Contains("OpenURL: http://www.games.example/wordsearchepic/faq.php", TestGame.log.ToString());
 
         TestGame.Tap("ButtonCredits");
-        Assert.Equal(MenuAdminBehavior.MenuType.Credits, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Credits, TestGame.Menu);
         TestGame.Tap("MenuButtonBack");
-        Assert.Equal(MenuAdminBehavior.MenuType.Options, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Options, TestGame.Menu);
     }
 
     [Fact]
@@ -96,7 +83,7 @@ public class MenuTests
         TestGame.Tap("ButtonMenu");
         TestGame.Tap("MenuButtonOptions");
         TestGame.Tap("ButtonGoals");
-        Assert.Equal(MenuAdminBehavior.MenuType.Goals, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Goals, TestGame.Menu);
 
         Goal winThree = Globals.goalBehavior.GetGoal("WIN 3 PUZZLES");
         Assert.Equal("Complete 3 puzzles", winThree.goalItem.textGoalDescription.text);
@@ -109,13 +96,13 @@ public class MenuTests
         }
 
         TestGame.Key(KeyCode.Escape);
-        Assert.Equal(MenuAdminBehavior.MenuType.Options, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Options, TestGame.Menu);
     }
 
     [Fact]
     public void UpgradeFailsUnpaidAndUnlocksAPaidPack()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("MenuButtonUpgrade");
         Assert.Equal("Buy $1.99", Globals.menuUpgrade.textBuyButton1.text);
 
@@ -133,7 +120,7 @@ public class MenuTests
         Assert.False(NorvitiaAdSystem.Instance.isShowingBanner);
         Assert.False(Globals.menuPuzzles.hasMadeMenu);
         TestGame.Tap("ButtonOK");
-        Assert.Equal(MenuAdminBehavior.MenuType.Main, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Main, TestGame.Menu);
     }
 
     [Fact]
@@ -160,10 +147,10 @@ public class MenuTests
     [Fact]
     public void EscapeGoesBackAndQuitsFromTheMainMenu()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("MenuButtonOptions");
         TestGame.Key(KeyCode.Escape);
-        Assert.Equal(MenuAdminBehavior.MenuType.Main, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Main, TestGame.Menu);
         Assert.False(Player.HasQuit);
         TestGame.Key(KeyCode.Escape);
         Assert.True(Player.HasQuit);
@@ -172,7 +159,7 @@ public class MenuTests
     [Fact]
     public void BannerShowsOnMenusOnlyForPlayersWhoGetAds()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         Globals.savegame.groupShowAds = 1;
         TestGame.Tap("MenuButtonOptions");
         Assert.True(NorvitiaAdSystem.Instance.isShowingBanner);

@@ -3,19 +3,6 @@ using Xunit;
 
 public class PuzzleTests
 {
-    static MenuAdminBehavior.MenuType Menu
-    {
-        get { return Globals.menuAdminBehavior.currentMenu; }
-    }
-
-    static void LaunchToMainMenu()
-    {
-        TestGame.NewUser();
-        TestGame.Launch();
-        TestGame.Tap("ButtonSolve");
-        TestGame.Tap("ButtonMenu");
-    }
-
     static void TapItem(tk2dUIItem item)
     {
         item.Tap();
@@ -40,10 +27,10 @@ public class PuzzleTests
     [Fact]
     public void StoredPuzzleIsPlayedByDraggingItsWordsAndNextPlaysTheNextLevel()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         int score = Globals.savegame.score;
         TestGame.Tap("ButtonPlay");
-        Assert.Equal(MenuAdminBehavior.MenuType.Puzzles, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Puzzles, TestGame.Menu);
         // Daily and hard first, then the free categories sorted by name; the rated and paid ones are missing.
         float rowHeight = -Globals.gameBehavior.storedCategories[0].itemBehavior.trans.localPosition.y / 2;
         Assert.Equal(-3 * rowHeight, Globals.gameBehavior.storedCategories[2].itemBehavior.trans.localPosition.y);
@@ -52,10 +39,10 @@ public class PuzzleTests
         Assert.Null(Globals.gameBehavior.storedCategories[9].itemBehavior);
 
         TapItem(Globals.gameBehavior.storedCategories[2].itemBehavior.uiItem);
-        Assert.Equal(MenuAdminBehavior.MenuType.Category, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Category, TestGame.Menu);
         Assert.Equal(5, Globals.menuCategory.transContents.childCount);
         TapItem(ListItem(Globals.menuCategory.transContents, 0));
-        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, TestGame.Menu);
         Assert.Equal(string.Empty, TestGame.WordSlot(9).text);
 
         Player.Run(5f);
@@ -84,7 +71,7 @@ public class PuzzleTests
     [Fact]
     public void AStoredLevelIsTheSamePuzzleEveryTime()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         Globals.gameBehavior.StartNewStoredGame(4, 3);
         string first = Board();
         Globals.gameBehavior.StartNewStoredGame(4, 2);
@@ -96,7 +83,7 @@ public class PuzzleTests
     [Fact]
     public void SelectionFollowsStraightLinesOnlyWhileThePuzzleIsOpen()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("ButtonPlay");
         TapItem(Globals.gameBehavior.storedCategories[0].itemBehavior.uiItem);
         TapItem(ListItem(Globals.menuCategory.transContents, 1));
@@ -131,7 +118,7 @@ public class PuzzleTests
     [Fact]
     public void DailyPuzzleCountsTheStreakAndClearsItsNewTag()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("ButtonPlay");
         CategoryItemBehavior daily = Globals.menuPuzzles.itemDailyPuzzle;
         Assert.True(daily.textCompletion.gameObject.activeSelf);
@@ -146,7 +133,7 @@ public class PuzzleTests
         Assert.Equal(Globals.gameBehavior.currentPuzzleLevelId, Globals.savegame.lastDailyPuzzleCompleted);
 
         TestGame.Tap("ButtonFinishedPuzzleNext");
-        Assert.Equal(MenuAdminBehavior.MenuType.Puzzles, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Puzzles, TestGame.Menu);
         Assert.False(daily.textCompletion.gameObject.activeSelf);
 
         // The same daily again gives no second star, only the third win's goal reward.
@@ -158,16 +145,16 @@ public class PuzzleTests
     [Fact]
     public void HardPuzzleWithHiddenWordsGivesBothStars()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("ButtonPlay");
         TapItem(ListItem(Globals.menuPuzzles.transScrollContent, 1));
-        Assert.Equal(MenuAdminBehavior.MenuType.HardPuzzles, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.HardPuzzles, TestGame.Menu);
         Assert.Equal(9, Globals.menuHardPuzzles.transScrollContent.childCount);
         TestGame.Tap("ButtonToggleShowWords");
         Assert.False(Globals.savegame.showAnswerWordsHard);
 
         TapItem(ListItem(Globals.menuHardPuzzles.transScrollContent, 0));
-        Assert.Equal(MenuAdminBehavior.MenuType.HardCategory, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.HardCategory, TestGame.Menu);
         Assert.Equal(100, Globals.menuHardCategory.transContents.childCount);
         TapItem(ListItem(Globals.menuHardCategory.transContents, 0));
         Assert.True(Globals.gameBehavior.IsHardLevel());
@@ -198,7 +185,7 @@ public class PuzzleTests
     [Fact]
     public void AnUnfinishedPuzzleIsResumedOnTheNextStart()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("ButtonPlay");
         TapItem(Globals.gameBehavior.storedCategories[5].itemBehavior.uiItem);
         TapItem(ListItem(Globals.menuCategory.transContents, 2));
@@ -211,7 +198,7 @@ public class PuzzleTests
         string board = Board();
 
         TestGame.Relaunch();
-        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, TestGame.Menu);
         Assert.Equal(5, Globals.gameBehavior.currentPuzzleCategoryId);
         Assert.Equal(2, Globals.gameBehavior.currentPuzzleLevelId);
         Assert.Equal(board, Board());
@@ -243,7 +230,7 @@ public class PuzzleTests
     [Fact]
     public void TappingAWordShowsItsCategoryAndTenTapsLightItUp()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("ButtonPlay");
         TapItem(Globals.gameBehavior.storedCategories[6].itemBehavior.uiItem);
         TapItem(ListItem(Globals.menuCategory.transContents, 0));
@@ -266,7 +253,7 @@ public class PuzzleTests
     [Fact]
     public void ColorThemeButtonRecoloursTheBoard()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("ButtonPlay");
         TapItem(Globals.gameBehavior.storedCategories[0].itemBehavior.uiItem);
         TapItem(ListItem(Globals.menuCategory.transContents, 0));

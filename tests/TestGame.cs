@@ -37,6 +37,22 @@ static class TestGame
     }
 
     /// <summary>
+    /// A new user's first launch, with the tutorial puzzle solved and left for the main menu.
+    /// </summary>
+    public static void LaunchToMainMenu()
+    {
+        NewUser();
+        Launch();
+        Tap("ButtonSolve");
+        Tap("ButtonMenu");
+    }
+
+    public static MenuAdminBehavior.MenuType Menu
+    {
+        get { return Globals.menuAdminBehavior.currentMenu; }
+    }
+
+    /// <summary>
     /// The OS closes the app, then it is started again.
     /// </summary>
     public static void Relaunch()
