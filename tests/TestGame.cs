@@ -165,8 +165,11 @@ static class TestGame
         Player.Run(4f);
     }
 
+    /// <summary>
+    /// The word list slot, the text on its button.
+    /// </summary>
     public static tk2dTextMesh WordSlot(int index)
     {
-        return (tk2dTextMesh)typeof(GameBehavior).GetField("textPuzzleWord" + (index + 1)).GetValue(Globals.gameBehavior);
+        return Scenes.buttons["ButtonWord" + (index + 1)].GetComponent<tk2dTextMesh>();
     }
 }
