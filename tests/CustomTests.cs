@@ -6,19 +6,6 @@ using Xunit;
 
 public class CustomTests
 {
-    static MenuAdminBehavior.MenuType Menu
-    {
-        get { return Globals.menuAdminBehavior.currentMenu; }
-    }
-
-    static void LaunchToMainMenu()
-    {
-        TestGame.NewUser();
-        TestGame.Launch();
-        TestGame.Tap("ButtonSolve");
-        TestGame.Tap("ButtonMenu");
-    }
-
     /// <summary>
     /// The Custom screen's category rows, in list order.
     /// </summary>
@@ -94,13 +81,13 @@ public class CustomTests
     [Fact]
     public void CustomGameFromTheCustomScreenIsSmallHiddenAndWon()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         SetUpCustom(true, 0, 1);
-        Assert.Equal(MenuAdminBehavior.MenuType.Custom, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Custom, TestGame.Menu);
         Assert.Equal(8, Rows().Count);
         TestGame.Tap("Custom/ButtonPlay");
 
-        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, TestGame.Menu);
         foreach (LetterBehavior letter in Globals.letterManager.letters)
         {
             Assert.Equal(letter.gridX < 8 && letter.gridY < 8, letter.gameObject.activeSelf);
@@ -131,7 +118,7 @@ public class CustomTests
     [Fact]
     public void NextAfterAFinishedCustomGameStartsAnotherOne()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         SetUpCustom(false);
         TestGame.Tap("Custom/ButtonPlay");
         TestGame.SolveByDragging();
@@ -150,7 +137,7 @@ public class CustomTests
     [Fact]
     public void GenerateFromTheGameplayTopMenuStartsANewCustomPuzzle()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         SetUpCustom(false);
         TestGame.Tap("Custom/ButtonPlay");
         string first = Board();
@@ -164,7 +151,7 @@ public class CustomTests
 
         TestGame.Tap("ButtonOpenTopMenu");
         TestGame.Tap("ButtonGenerate");
-        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, TestGame.Menu);
         Assert.NotEqual(first, Board());
         Assert.All(Slots().Take(9), s => Assert.Matches("^\\?+$", s));
         Assert.True(Globals.menuGameplay.goHintButton.activeSelf);
@@ -174,7 +161,7 @@ public class CustomTests
     [Fact]
     public void CustomGameResumesWithItsBoardAndFoundWords()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         SetUpCustom(false);
         TestGame.Tap("Custom/ButtonPlay");
         foreach (string word in TestGame.AllWords())
@@ -190,7 +177,7 @@ public class CustomTests
         Assert.Equal(2, slots.Count(s => !s.Contains("?") && s != string.Empty));
 
         TestGame.Relaunch();
-        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, Menu);
+        Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, TestGame.Menu);
         Assert.True(Globals.gameBehavior.isCustomGame);
         Assert.Equal(board, Board());
         Assert.Equal(slots, Slots());
@@ -199,7 +186,7 @@ public class CustomTests
     [Fact]
     public void RecentlyUsedWordsAreAvoidedWhileEnoughOthersRemain()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         SetUpCustom(true, 0, 5);
         List<string> pool = Globals.gameBehavior.storedCategories[0].words.Concat(Globals.gameBehavior.storedCategories[5].words).ToList();
         Queue<string> used = Globals.savegame.usedCustomWords;
@@ -229,7 +216,7 @@ public class CustomTests
     [Fact]
     public void DifficultySetsTheDirectionsWordsRun()
     {
-        LaunchToMainMenu();
+        TestGame.LaunchToMainMenu();
         TestGame.Tap("MenuButtonCustom");
         TestGame.Tap("ButtonDifficulty");
         TestGame.Tap("ButtonDifficulty");
