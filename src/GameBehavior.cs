@@ -834,7 +834,6 @@ public class GameBehavior : NorvitiaMonoBehaviour
             highlighter.DOColor(currentColorTheme.highlighter, 0.5f);
         }
         UpdateWordList();
-        Globals.savegame.savedGameplay.savedFoundWords = GetFoundWordsString();
 
         if (showTutorial > 0 && showTutorial < 6)
         {

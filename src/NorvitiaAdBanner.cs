@@ -10,7 +10,7 @@ public class NorvitiaAdBanner : NorvitiaMonoBehaviour
 
     public void ProcessTextFile(string fileContents)
     {
-        entries = new List<string>(fileContents.Replace("\r", string.Empty).Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
+        entries = new List<string>(fileContents.Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
         Debug.Log("NorvitiaAdBanner: " + entries.Count + " entries");
     }
 }
