@@ -1005,6 +1005,12 @@ public class GameBehavior : NorvitiaMonoBehaviour
             {
                 stars++;
             }
+            if (stars > 0)
+            {
+                // Both lists show hard progress and build it only when made.
+                Globals.menuPuzzles.hasMadeMenu = false;
+                Globals.menuHardPuzzles.hasMadeMenu = false;
+            }
         }
         else if (isDailyPuzzle)
         {

@@ -30,6 +30,17 @@ public class GuiAnchor : NorvitiaMonoBehaviour
     void Start()
     {
         Setup();
+        StartCoroutine(SetupAtEndOfFrame());
+    }
+
+    /// <summary>
+    /// Sets up again once every Start of this frame has run, so an offset they change (MoveDownOnPaid)
+    /// is applied.
+    /// </summary>
+    System.Collections.IEnumerator SetupAtEndOfFrame()
+    {
+        yield return new WaitForEndOfFrame();
+        Setup();
     }
 
     /// <summary>

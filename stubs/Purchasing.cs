@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the store billing. It answers unpaid: it
 // initialises with the products added, no price and no receipt; a purchase is declined and a
-// restore finds nothing. Only a test can mark a product paid (UnityPurchasing.MarkPaidForTest).
+// restore finds nothing. Only a test can mark a product paid (UnityPurchasing.MarkPaidForTest);
+// a paid product has a receipt, is bought and is handed on by a restore.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -208,9 +209,13 @@ namespace UnityEngine.Purchasing
                 return this is T extension ? extension : default(T);
             }
 
+            // Each paid product goes to the listener, as a store restores, before the callback.
             public void RestoreTransactions(Action<bool> callback)
             {
-                Debug.Log("UnityPurchasing: restore found nothing to restore");
+                Product[] owned = products.all.Where(p => p.hasReceipt).ToArray();
+                Debug.Log("UnityPurchasing: restore found " + owned.Length + " paid product(s)");
+                foreach (Product product in owned)
+                    listener.ProcessPurchase(new PurchaseEventArgs(product));
                 callback(true);
             }
 

@@ -1,7 +1,8 @@
 // Stand-in for 2D Toolkit (tk2d), the UI toolkit and renderer the game draws with. Sprites and
 // text meshes only hold their values (nothing is drawn); a MeshFilter on the same object gets
 // bounds of the item's size, so scroll areas can measure their content. UI items raise their
-// events when the host taps them.
+// events when the host taps them. tk2dUIManager.KxCheckForModification is the game's own hook in
+// its copy of 2D Toolkit; it does nothing here.
 using System;
 using UnityEngine;
 
@@ -151,9 +152,13 @@ public class tk2dUIItem : MonoBehaviour
     public GameObject sendMessageTarget;
     public string SendMessageOnClickMethodName = "";
 
-    // Host side: a press and release on the item.
+    // Host side: a press and release on the item; an item not shown can't be touched.
     public void Tap()
     {
+        if (!gameObject.activeInHierarchy)
+        {
+            return;
+        }
         OnDownUIItem?.Invoke(this);
         OnClickUIItem?.Invoke(this);
         if (sendMessageTarget != null && SendMessageOnClickMethodName != "")

@@ -56,11 +56,6 @@ namespace UnityEngine
             return ReferenceEquals(obj, null) || obj.destroyed;
         }
 
-        public static void Destroy(Object obj)
-        {
-            Engine.Destroy(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? ((Component)target).gameObject;
@@ -196,28 +191,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
-    {
-        internal bool isEnabled = true;
-
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                if (isEnabled != value)
-                {
-                    isEnabled = value;
-                    if (this is MonoBehaviour mb)
-                    {
-                        Engine.Sync(mb);
-                    }
-                }
-            }
-        }
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         // onEnabled: OnEnable was called and OnDisable not since, i.e. the behaviour is running.
         internal bool awoken, onEnabled, started;
@@ -385,7 +359,7 @@ namespace UnityEngine
         }
     }
 
-    public class Camera : Behaviour
+    public class Camera : Component
     {
         public int pixelWidth
         {
@@ -478,11 +452,6 @@ namespace UnityEngine
             return button == 0 && (held || downNow);
         }
 
-        public static bool GetMouseButtonDown(int button)
-        {
-            return button == 0 && downNow;
-        }
-
         public static bool GetMouseButtonUp(int button)
         {
             return button == 0 && upNow;
@@ -499,7 +468,7 @@ namespace UnityEngine
             mouse = position;
         }
 
-        // Host side: button 0 is held from now on and GetMouseButtonDown(0) is true during the next
+        // Host side: button 0 is held from now on and GetMouseButton(0) is true during the next
         // frame; the target gets OnMouseDown now. PointerEnter moves the pointer onto a target
         // (OnMouseExit to the previous one, OnMouseEnter to it); PointerUp releases the button,
         // and GetMouseButtonUp(0) is true during the next frame.
@@ -824,7 +793,7 @@ namespace UnityEngine
             return c;
         }
 
-        // Brings a behaviour's callbacks in line with whether its object is live and it is enabled.
+        // Brings a behaviour's callbacks in line with whether its object is live.
         internal static void Sync(MonoBehaviour b)
         {
             if (building > 0)
@@ -838,13 +807,12 @@ namespace UnityEngine
                 Call(b, "Awake", false, null);
                 live = !b.destroyed && b.go.activeInHierarchy && !IsPrefab(b.go);
             }
-            bool on = live && b.isEnabled;
-            if (on && !b.onEnabled)
+            if (live && !b.onEnabled)
             {
                 b.onEnabled = true;
                 Call(b, "OnEnable", false, null);
             }
-            else if (!on && b.onEnabled)
+            else if (!live && b.onEnabled)
             {
                 b.onEnabled = false;
                 Call(b, "OnDisable", false, null);
@@ -947,10 +915,6 @@ namespace UnityEngine
             copy.name = source.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map)
             {
-                if (pair.Key is Behaviour from)
-                {
-                    ((Behaviour)pair.Value).isEnabled = from.isEnabled;
-                }
                 if (pair.Key is Component && !(pair.Key is Transform))
                 {
                     CopyFields(pair.Key, pair.Value, map);
@@ -1000,7 +964,7 @@ namespace UnityEngine
         // Copies what Unity serializes: public fields without [NonSerialized] and [SerializeField] ones.
         static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
-            for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+            for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {

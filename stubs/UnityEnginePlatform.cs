@@ -158,9 +158,10 @@ namespace UnityEngine
             get { return false; }
         }
 
+        // The network is the folder that UNITY_WWW_ROOT names; without it there is none (see WWW).
         public static NetworkReachability internetReachability
         {
-            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+            get { return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_WWW_ROOT")) ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
 
         public static SystemLanguage systemLanguage

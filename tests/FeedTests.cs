@@ -13,16 +13,15 @@ public class FeedTests
     static void NewUserWithFeed(string blocks)
     {
         TestGame.NewUser();
-        string root = Path.Combine(Path.GetTempPath(), "wse-feed-" + Guid.NewGuid().ToString("N"));
-        feedFile = Path.Combine(root, "cdn.studio.example", "app", "feed", "wordsearchepic", "android_feed.txt");
+        Uri feedUrl = new Uri(NorvitiaNetwork.FEED_URL_PREFIX + "android_feed.txt");
+        feedFile = Path.Combine(TestGame.GoOnline(), feedUrl.Host, feedUrl.AbsolutePath.TrimStart('/'));
         Directory.CreateDirectory(Path.GetDirectoryName(feedFile));
-        Environment.SetEnvironmentVariable("UNITY_WWW_ROOT", root);
         WriteFeed(blocks);
     }
 
     static void WriteFeed(string blocks)
     {
-        File.WriteAllText(feedFile, "Word Search Epic feed\r\n" + blocks);
+        File.WriteAllText(feedFile, "Game feed\r\n" + blocks);
     }
 
     static MessageBoxBehaviour Box

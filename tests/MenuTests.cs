@@ -63,11 +63,11 @@ public class MenuTests
         TestGame.Tap("Options/ButtonHelp");
         Assert.DoesNotContain("OpenURL", TestGame.log.ToString());
         TestGame.Tap("ButtonConfirm");
-        Assert.Contains("OpenURL: http://www.games.example/wordsearchepic/faq.php", TestGame.log.ToString());
+        Assert.Contains("OpenURL: http://www.games.example/" + Globals.GAMEID + "/faq.php", TestGame.log.ToString());
 
         TestGame.Tap("ButtonCredits");
         Assert.Equal(MenuAdminBehavior.MenuType.Credits, TestGame.Menu);
-        TestGame.Tap("MenuButtonBack");
+        TestGame.Key(KeyCode.Escape);
         Assert.Equal(MenuAdminBehavior.MenuType.Options, TestGame.Menu);
     }
 
@@ -100,12 +100,14 @@ public class MenuTests
     }
 
     [Fact]
-    public void UpgradeFailsUnpaidAndUnlocksAPaidPack()
+    public void UpgradeFailsUnpaidOrOfflineAndUnlocksAPaidPack()
     {
         TestGame.LaunchToMainMenu();
+        Assert.Equal(-280f, Globals.menuMain.goButtonUpgrade.transform.parent.localPosition.y);
         TestGame.Tap("MenuButtonUpgrade");
         Assert.Equal("Buy $1.99", Globals.menuUpgrade.textBuyButton1.text);
 
+        TestGame.GoOnline();
         TestGame.Tap("ButtonBuyPack1");
         Assert.True(Globals.messageBoxBehavior.isActive);
         Assert.StartsWith("Purchase failed", Globals.messageBoxBehavior.textMessage.text);
@@ -113,6 +115,13 @@ public class MenuTests
         Assert.False(Globals.savegame.pack1);
 
         UnityPurchasing.MarkPaidForTest(NorvitiaIapSystem.ITEM_PACK1);
+        System.Environment.SetEnvironmentVariable("UNITY_WWW_ROOT", null);
+        TestGame.Tap("ButtonBuyPack1");
+        Assert.Equal(Globals.textManager.GetText("INTERNET UNAVAILABLE"), Globals.messageBoxBehavior.textMessage.text);
+        TestGame.Tap("ButtonOK");
+        Assert.False(Globals.savegame.pack1);
+
+        TestGame.GoOnline();
         TestGame.Tap("ButtonBuyPack1");
         Assert.True(Globals.savegame.pack1);
         Assert.False(Globals.savegame.pack2);
@@ -121,6 +130,9 @@ public class MenuTests
         Assert.False(Globals.menuPuzzles.hasMadeMenu);
         TestGame.Tap("ButtonOK");
         Assert.Equal(MenuAdminBehavior.MenuType.Main, TestGame.Menu);
+
+        TestGame.Relaunch();
+        Assert.Equal(-380f, Globals.menuMain.goButtonUpgrade.transform.parent.localPosition.y);
     }
 
     [Fact]
@@ -140,6 +152,7 @@ public class MenuTests
 
         UnityPurchasing.MarkPaidForTest(NorvitiaIapSystem.ITEM_PACK2);
         TestGame.Tap("ButtonRestore");
+        Assert.Equal(Globals.textManager.GetText("restore complete"), Globals.messageBoxBehavior.textMessage.text);
         Assert.True(Globals.savegame.pack2);
         Assert.False(Globals.savegame.pack1);
     }

@@ -180,6 +180,12 @@ public class PuzzleTests
         Assert.True(Globals.savegame.SetLevelAsCompleted("PZ HARDLEVELS", 0, true, false));
         Assert.True(Globals.savegame.SetLevelAsCompleted("PZ HARDLEVELS", 0, true, true));
         Assert.True(Globals.gameBehavior.goHiddenWordsFinishBonus.activeSelf);
+
+        TestGame.Tap("ButtonMenu");
+        TestGame.Tap("ButtonPlay");
+        Assert.Equal("1%", ListItem(Globals.menuPuzzles.transScrollContent, 1).GetComponent<CategoryItemBehavior>().textCompletion.text);
+        TapItem(ListItem(Globals.menuPuzzles.transScrollContent, 1));
+        Assert.Equal("1%", ListItem(Globals.menuHardPuzzles.transScrollContent, 0).GetComponent<CategoryItemBehavior>().textCompletion.text);
     }
 
     [Fact]

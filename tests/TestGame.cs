@@ -19,8 +19,19 @@ static class TestGame
     /// </summary>
     public static void NewUser()
     {
-        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "wse-test-" + Guid.NewGuid().ToString("N") + ".json"));
+        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".json"));
         Environment.SetEnvironmentVariable("UNITY_WWW_ROOT", null);
+    }
+
+    /// <summary>
+    /// The network comes up: a web folder of the test's own, empty until the test writes to it.
+    /// </summary>
+    public static string GoOnline()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "game-web-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(root);
+        Environment.SetEnvironmentVariable("UNITY_WWW_ROOT", root);
+        return root;
     }
 
     /// <summary>
