@@ -158,10 +158,19 @@ namespace UnityEngine
             get { return false; }
         }
 
-        // The network is the folder that UNITY_WWW_ROOT names; without it there is none (see WWW).
         public static NetworkReachability internetReachability
         {
-            get { return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_WWW_ROOT")) ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+            get { return webRoot == null ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
+
+        // The network is the folder that UNITY_WWW_ROOT names; without it there is none.
+        internal static string webRoot
+        {
+            get
+            {
+                string root = Environment.GetEnvironmentVariable("UNITY_WWW_ROOT");
+                return string.IsNullOrEmpty(root) || !Directory.Exists(root) ? null : root;
+            }
         }
 
         public static SystemLanguage systemLanguage
@@ -244,9 +253,9 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            string root = Environment.GetEnvironmentVariable("UNITY_WWW_ROOT");
+            string root = Application.webRoot;
             text = string.Empty;
-            if (string.IsNullOrEmpty(root) || !Directory.Exists(root))
+            if (root == null)
             {
                 error = "No network";
                 return;
