@@ -107,6 +107,8 @@ public class AdminBehavior : NorvitiaMonoBehaviour {
 			Globals.savegame.SetGroupShowAds();
 		}
 
+		DOTween.Init(true, true, LogBehaviour.ErrorsOnly);
+
 		// The black overlay starts fully opaque, then fades to clear over 1.5 s after a 0.25 s
 		// delay, and is disabled once done so it no longer covers input.
 		imageFadeFromBlack.color = Color.black;
@@ -114,8 +116,6 @@ public class AdminBehavior : NorvitiaMonoBehaviour {
 		DOTween.To(()=> imageFadeFromBlack.color, c=> imageFadeFromBlack.color = c, new Color(0f, 0f, 0f, 0f), 1.5f)
 			.SetDelay( 0.25f )
 			.OnComplete( () => imageFadeFromBlack.gameObject.SetActive(false) );
-
-		DOTween.Init(true, true, LogBehaviour.ErrorsOnly);
 
 		StartCoroutine( DelayedStartup() );
 	}
@@ -521,6 +521,7 @@ public class AdminBehavior : NorvitiaMonoBehaviour {
 			return;
 		}
     hideEarnedStars = false;
+    isShowingEarnedStarsWindow = true;
     StartCoroutine( UpdateEarnedStars( oldStarCount ) );
   }
 
@@ -557,6 +558,7 @@ public class AdminBehavior : NorvitiaMonoBehaviour {
         }
       }
       goEarnedStars.SetActive( false );
+      isShowingEarnedStarsWindow = false;
   }
 
 	/// <summary>

@@ -85,8 +85,8 @@ public class LetterManager
                 gbl_letter_y = 0;
                 gbl_letter_y -= startY;
 
-                // Subtracting 5.5 puts the middle of the 11 rows at y = 0, with row 0 at the top.
-                float theGridY = this.letters[x, y].gridY - 5.5f;
+                // Subtracting 5 puts the middle of the 11 rows at y = 0, with row 0 at the top.
+                float theGridY = this.letters[x, y].gridY - 5f;
                 gbl_letter_y -= (theGridY * gameGameAreaOuter);
 
                 this.letters[x, y].trans.SetY(Mathf.RoundToInt(gbl_letter_y));

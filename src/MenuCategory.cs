@@ -50,8 +50,9 @@ public class MenuCategory : MenuBaseBehavior {
 				item.trans.SetParent(this.transContents);
 				item.trans.localPosition	= new Vector3(0f, -(num * ySize), 0f);
 				item.textItem.text	= Globals.textManager.GetText("PUZZLE ITEM").Replace("#", (num + 1).ToString());
-				// An empty time formatted as 0:00 is shown as --:--.
-				item.textTime.text	= Globals.textManager.GetText("PUZZLE TIME").Replace("#", Norvitia.KTimer.SecondsToClockString(Globals.savegame.storedLevelTimes.GetTime(indexCat, num)).Replace("0:00", "--:--"));
+				// An empty time (0) is shown as --:--.
+				int	bestTime	= Globals.savegame.storedLevelTimes.GetTime(indexCat, num);
+				item.textTime.text	= Globals.textManager.GetText("PUZZLE TIME").Replace("#", bestTime > 0 ? Norvitia.KTimer.SecondsToClockString(bestTime) : "--:--");
 				item.index	= num;
 
 				Color	colBackground	= new Color(0f, 0f, 0f, 0f);

@@ -59,9 +59,10 @@ public class MenuHardCategory : MenuBaseBehavior
                 levelItem.trans.SetParent(transContents);
                 levelItem.trans.localPosition = new Vector3(0.0f, -(i * height), 0.0f);
                 levelItem.textItem.text = Globals.textManager.GetText("PUZZLE ITEM", string.Empty).Replace("#", (indexToStartFrom + i).ToString());
-                // The stored time is shown as a clock string; an unplayed level reads 0:00, which
-                // becomes --:-- instead.
-                levelItem.textTime.text = Globals.textManager.GetText("PUZZLE TIME", string.Empty).Replace("#", Norvitia.KTimer.SecondsToClockString(Globals.savegame.storedLevelTimesHard.GetTime(-101, indexToStartFrom - 1 + i), false, false, false, false).Replace("0:00", "--:--"));
+                // The stored time is shown as a clock string; an unplayed level has time 0 and
+                // reads --:-- instead.
+                int bestTime = Globals.savegame.storedLevelTimesHard.GetTime(-101, indexToStartFrom - 1 + i);
+                levelItem.textTime.text = Globals.textManager.GetText("PUZZLE TIME", string.Empty).Replace("#", bestTime > 0 ? Norvitia.KTimer.SecondsToClockString(bestTime, false, false, false, false) : "--:--");
                 // index is 0-based, one less than the number shown, and is what
                 // OnClickedPuzzleItem passes on.
                 levelItem.index = indexToStartFrom + i - 1;

@@ -46,26 +46,25 @@ public class MenuPuzzles : MenuBaseBehavior
 
                 int[] indexSortArray = new int[Globals.gameBehavior.storedCategories.Count];
 
-                // "ZZZ" is the upper bound for each pass, so a name that sorts after it is never
-                // picked and its slot keeps the previous index.
-                string prevCategoryName = "ZZZ";
+                // Each pass starts with no pick (-1), so any name can be the first candidate.
+                string prevCategoryName = string.Empty;
                 int currCatIndex = -1;
 
-                // Selection sort by display text. Each pass picks the smallest name that is
-                // greater than the one picked before, which costs O(n^2) text lookups. Two packs
-                // with the same display name match only once, and the leftover slots repeat the
-                // last index found.
+                // Selection sort by display text. Each pass picks the smallest name that comes
+                // after the one picked before, which costs O(n^2) text lookups. Packs with the
+                // same display name are taken in list order.
                 for (int i = 0; i < indexSortArray.Length; i++)
                 {
                     for (int j = 0; j < Globals.gameBehavior.storedCategories.Count; j++)
                     {
                         string cat = Globals.textManager.GetText(Globals.gameBehavior.storedCategories[j].categoryID.Trim(), "");
 
-                        if (cat.CompareTo(prevCategoryName) < 0)
+                        if (currCatIndex == -1 || cat.CompareTo(prevCategoryName) < 0)
                         {
-                            // Requiring strictly greater than the previous pick keeps a name from
-                            // being chosen twice.
-                            if (i == 0 || cat.CompareTo(Globals.textManager.GetText(Globals.gameBehavior.storedCategories[indexSortArray[i - 1]].categoryID.Trim(), "")) > 0)
+                            // Requiring a greater name than the previous pick, or the same name
+                            // further down the list, keeps a pack from being chosen twice.
+                            int order = (i == 0) ? 1 : cat.CompareTo(Globals.textManager.GetText(Globals.gameBehavior.storedCategories[indexSortArray[i - 1]].categoryID.Trim(), ""));
+                            if (order > 0 || (order == 0 && j > indexSortArray[i - 1]))
                             {
                                 prevCategoryName = cat;
                                 currCatIndex = j;
@@ -74,8 +73,8 @@ public class MenuPuzzles : MenuBaseBehavior
                     }
 
                     indexSortArray[i] = currCatIndex;
-                    // Resets the upper bound for the next pass.
-                    prevCategoryName = "ZZZ";
+                    // Clears the pick for the next pass.
+                    currCatIndex = -1;
                 }
 
                 if (Globals.gameBehavior.storedCategories.Count > 100)
@@ -227,11 +226,13 @@ public class MenuPuzzles : MenuBaseBehavior
                 scrollHelper.SetupMasksAndScrollbar(0);
                 scrollHelper.SetupContentLength(0);
                 scrollHelper.FadeInScrollbar(2.0f);
+
+                hasMadeMenu = true;
             }
             catch (Exception ex)
             {
-                // Any failure while building is logged and swallowed. hasMadeMenu is still set
-                // further down, so a half-built menu is not retried.
+                // Any failure while building is logged and swallowed. hasMadeMenu stays false, so
+                // the next visit builds the menu again.
                 Debug.Log("MenuPuzzles.MakeMenu() Exception!");
                 NorvitiaExceptionHandler.Instance.CrashLog("MenuPuzzles.MakeMenu() Exception! " + ex.Message, ex.StackTrace, "");
             }
@@ -272,8 +273,6 @@ public class MenuPuzzles : MenuBaseBehavior
             itemDailyPuzzle.textCompletion.text = Globals.textManager.GetText("DAILY NEW", "");
         }
         
-        
-        hasMadeMenu = true;
 
         scrollHelper.scrollArea.scrollBar.Value = 0.0f;
         // Fixed scroll-wheel step: 26 units as a fraction of the content length.
@@ -293,9 +292,8 @@ public class MenuPuzzles : MenuBaseBehavior
             }
         }
 
-        // Simplifies to amountDone * 20, so this assumes each pack has 5 levels. Example: 3 done
-        // gives 60. A larger pack would go above 100.
-        return (amountDone * 100 * 20) / 100;
+        // Example: 3 of 5 levels done gives 60.
+        return (amountDone * 100) / Globals.gameBehavior.storedCategories[index].levels.Count;
     }
 
     void OnScrollBarScrolling()

@@ -107,8 +107,7 @@ public class MessageBoxBehaviour : MonoBehaviour
                 if (GoTextInput != null)
                     GoTextInput.SetActive(false);
                 break;
-            // TEXT has no label fallback, so null button strings throw here. GoRate is also used
-            // without a null check.
+            // TEXT has no label fallback, so null button strings throw here.
             case MSGBOX_TYPE.TEXT:
                 LabelButtonConfirm.text = buttonOKConfirm;
                 // maxChars is set to the exact label length so tk2d allocates enough room for it.
@@ -119,7 +118,8 @@ public class MessageBoxBehaviour : MonoBehaviour
                 LabelButtonCancel.Commit();
                 TextInput.Text = string.Empty;
 
-                GoRate.SetActive(false);
+                if (GoRate != null)
+                    GoRate.SetActive(false);
                 GoButtonConfirm.SetActive(true);
                 GoButtonCancel.SetActive(true);
                 GoButtonOK.SetActive(false);
@@ -140,7 +140,8 @@ public class MessageBoxBehaviour : MonoBehaviour
                     TweenTextCursor.Kill(false);
                 TweenTextCursor = DOTween.Sequence();
                 // Replays the sequence when it finishes, giving an endless blink of yellow then
-                // transparent every 0.5 s.
+                // transparent every 0.5 s. It is kept after completing so it can be replayed.
+                TweenTextCursor.SetAutoKill(false);
                 TweenTextCursor.OnComplete(OnCompleteTweenCursor);
 
                 TweenTextCursor.Append(LabelTextCursor.DOColor(Color.yellow, 0.01f).SetDelay(0.5f));
@@ -161,7 +162,7 @@ public class MessageBoxBehaviour : MonoBehaviour
     }
 
     public void OnCompleteTweenCursor() {
-        TweenTextCursor.Play();
+        TweenTextCursor.Restart();
     }
 
     public void InvokeSetTextFocus() {
@@ -180,7 +181,8 @@ public class MessageBoxBehaviour : MonoBehaviour
         // Hides before calling back, so a callback that opens a new box is not closed straight
         // away.
         Hide(false);
-        textMessage.text = string.Empty;
+        if (!stayOpen)
+            textMessage.text = string.Empty;
         if (OnComplete != null) {
             OnComplete(MSGBOX_RESULT.CONFIRM);
         }
@@ -188,7 +190,8 @@ public class MessageBoxBehaviour : MonoBehaviour
 
     public void ButtonCancel() {
         Hide(false);
-        textMessage.text = string.Empty;
+        if (!stayOpen)
+            textMessage.text = string.Empty;
         if (OnComplete != null) {
             OnComplete(MSGBOX_RESULT.CANCEL);
         }

@@ -20,7 +20,9 @@ public class ProgressButton : NorvitiaMonoBehaviour {
 			doSnapOnFinish = snapOnFinish;
 			transProgressSprite.gameObject.SetActive(true);
 			isRotating = true;
-			StartCoroutine(Rotate());
+			// A spin stopped in this frame has not ended yet; it ends here, so only one turns.
+			StopCoroutine("Rotate");
+			StartCoroutine("Rotate");
 		}
 	}
 	
@@ -37,8 +39,7 @@ public class ProgressButton : NorvitiaMonoBehaviour {
 		
 		if (doSnapOnFinish)
 		{
-			// Note that (0,0,0,0) is not the identity quaternion.
-			transProgressSprite.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+			transProgressSprite.localRotation = Quaternion.identity;
 			doSnapOnFinish = false;
 		}
 	}

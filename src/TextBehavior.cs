@@ -9,9 +9,13 @@ public class TextBehavior:MonoBehaviour
     public string tempText = string.Empty;
 
     void Awake() {
-        // Registered in Awake and never removed, so a destroyed object stays in the static list.
+        // Registered in Awake and removed in OnDestroy.
         TextManager.ListLocalizeText.Add(this);
         textMesh = GetComponent<tk2dTextMesh>();
+    }
+
+    void OnDestroy() {
+        TextManager.ListLocalizeText.Remove(this);
     }
 
     void Start() {

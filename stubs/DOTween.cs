@@ -121,6 +121,25 @@ namespace DG.Tweening
             isPlaying = true;
         }
 
+        // Plays again from the start; a killed tween stays killed.
+        public void Restart()
+        {
+            if (isKilled)
+            {
+                return;
+            }
+            Rewind();
+            isPlaying = true;
+            DOTween.Stop(this);
+            DOTween.Start(this);
+        }
+
+        internal virtual void Rewind()
+        {
+            position = 0f;
+            isComplete = false;
+        }
+
         public void Kill(bool complete = false)
         {
             if (isKilled)
@@ -226,6 +245,15 @@ namespace DG.Tweening
             foreach (KeyValuePair<Tween, float> part in parts)
             {
                 part.Key.Goto(progress * duration - part.Value);
+            }
+        }
+
+        internal override void Rewind()
+        {
+            base.Rewind();
+            foreach (KeyValuePair<Tween, float> part in parts)
+            {
+                part.Key.Rewind();
             }
         }
     }

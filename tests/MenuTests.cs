@@ -107,6 +107,18 @@ public class MenuTests
         TestGame.Tap("MenuButtonUpgrade");
         Assert.Equal("Buy $1.99", Globals.menuUpgrade.textBuyButton1.text);
 
+        // A spin stopped and started again within one frame still turns once a second.
+        ProgressButton spin = Globals.menuUpgrade.progressIcon;
+        spin.StartProgress();
+        spin.StopProgress();
+        spin.StartProgress();
+        Player.Step();
+        Quaternion before = spin.transProgressSprite.localRotation;
+        Player.Step();
+        Quaternion after = spin.transProgressSprite.localRotation;
+        Assert.Equal(-12f, (System.MathF.Atan2(after.z, after.w) - System.MathF.Atan2(before.z, before.w)) * 360f / System.MathF.PI, 1);
+        spin.StopProgress();
+
         TestGame.GoOnline();
         TestGame.Tap("ButtonBuyPack1");
         Assert.True(Globals.messageBoxBehavior.isActive);

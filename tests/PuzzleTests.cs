@@ -41,6 +41,7 @@ public class PuzzleTests
         TapItem(Globals.gameBehavior.storedCategories[2].itemBehavior.uiItem);
         Assert.Equal(MenuAdminBehavior.MenuType.Category, TestGame.Menu);
         Assert.Equal(5, Globals.menuCategory.transContents.childCount);
+        Assert.Equal("Best: --:--", ListItem(Globals.menuCategory.transContents, 0).GetComponent<LevelItemBehavior>().textTime.text);
         TapItem(ListItem(Globals.menuCategory.transContents, 0));
         Assert.Equal(MenuAdminBehavior.MenuType.Gameplay, TestGame.Menu);
         Assert.Equal(string.Empty, TestGame.WordSlot(9).text);
@@ -66,6 +67,17 @@ public class PuzzleTests
         Assert.Equal(1, Globals.gameBehavior.currentPuzzleLevelId);
         Assert.False(Globals.gameBehavior.isPuzzleStateFinished);
         Assert.False(Globals.menuGameplay.goFinishedWindow.activeSelf);
+    }
+
+    [Fact]
+    public void PacksWithTheSameNameEachGetAButton()
+    {
+        TestGame.LaunchToMainMenu();
+        Globals.gameBehavior.storedCategories[1].categoryID = Globals.gameBehavior.storedCategories[0].categoryID;
+        TestGame.Tap("ButtonPlay");
+        Assert.Equal(10, Globals.menuPuzzles.transScrollContent.childCount);
+        Assert.NotNull(Globals.gameBehavior.storedCategories[1].itemBehavior);
+        Assert.Equal(1.5f * Globals.gameBehavior.storedCategories[0].itemBehavior.trans.localPosition.y, Globals.gameBehavior.storedCategories[1].itemBehavior.trans.localPosition.y);
     }
 
     [Fact]
