@@ -74,9 +74,9 @@ public class NorvitiaNetwork : MonoBehaviour
             // needs the online option showrating to be 1.
             if (Globals.savegame.rateAskCount >= ASKRATE_COUNT && OnlineOptions.showrating == 1 && showMessage)
             {
-                // Show the rating message box
-                StopAllCoroutines();
-                StartCoroutine(ThreadShowMessageBox());
+                // Show the rating message box; a download in progress runs on.
+                StopCoroutine("ThreadShowMessageBox");
+                StartCoroutine("ThreadShowMessageBox");
             }
         }
     }

@@ -177,16 +177,15 @@ public class NorvitiaPlatform
     {
         string OS = SystemInfo.operatingSystem;
 
-        // "iPhone OS 1" also matches 10 and later, so these checks return true on those versions
-        // too.
-        return OS.Contains("iPhone OS 1") || OS.Contains("iPhone OS 2") || OS.Contains("iPhone OS 3") || OS.Contains("iPhone OS 4");
+        // The dot after the major version keeps "iPhone OS 1." from matching 10 and later.
+        return OS.Contains("iPhone OS 1.") || OS.Contains("iPhone OS 2.") || OS.Contains("iPhone OS 3.") || OS.Contains("iPhone OS 4.");
     }
 
     public static bool HasBelowIos6()
     {
         string OS = SystemInfo.operatingSystem;
 
-        return OS.Contains("iPhone OS 1") || OS.Contains("iPhone OS 2") || OS.Contains("iPhone OS 3") || OS.Contains("iPhone OS 4") || OS.Contains("iPhone OS 5");
+        return OS.Contains("iPhone OS 1.") || OS.Contains("iPhone OS 2.") || OS.Contains("iPhone OS 3.") || OS.Contains("iPhone OS 4.") || OS.Contains("iPhone OS 5.");
     }
 
     public static bool IsPortalBuild()

@@ -15,11 +15,13 @@ public class MenuTests
         Assert.True(Globals.gameBehavior.showTutorial > 0);
         Assert.Contains("NorvitiaPlatform", TestGame.log.ToString());
         Assert.Equal(3, EtceteraAndroid.scheduledNotifications.Count);
+        Assert.Equal(1, Globals.savegame.daysPlayed);
 
         TestGame.Tap("ButtonSolve");
         TestGame.Tap("ButtonMenu");
         TestGame.Relaunch();
         Assert.Equal(MenuAdminBehavior.MenuType.Main, TestGame.Menu);
+        Assert.Equal(1, Globals.savegame.daysPlayed);
         Assert.DoesNotContain("NorvitiaPlatform", TestGame.log.ToString());
         Assert.Contains("notification 1 cancelled", TestGame.log.ToString());
         Assert.Equal(3, EtceteraAndroid.scheduledNotifications.Count);

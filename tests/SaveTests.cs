@@ -35,6 +35,20 @@ public class SaveTests
     }
 
     [Fact]
+    public void BestTimesFromASaveWithFewerCategoriesAreSavedWithAllOfThem()
+    {
+        TestGame.LaunchToMainMenu();
+        Player.Quit();
+        NorvitiaSave.SetString("s.scd.lt", "PZ ANIMALS,5,0,0,0,0,");
+        Globals.saveManager.SaveItems(false);
+        TestGame.Launch();
+        Assert.Equal(5, Globals.savegame.storedLevelTimes.GetTime(0, 0));
+
+        TestGame.Relaunch();
+        Assert.StartsWith("PZ ANIMALS,5,0,0,0,0,PZ FRUITS,0,0,0,0,0,", NorvitiaSave.GetString("s.scd.lt", string.Empty));
+    }
+
+    [Fact]
     public void CloudCopyMergesByTheRuleAsked()
     {
         NewProcess();

@@ -151,9 +151,8 @@ namespace Norvitia
 		
 		public bool IsFirstTimeInPhase(int thePhase)
 		{
-			// thePhase equal to totalPhases still indexes the array, which is sized MAX_PHASES so
-			// it does not throw below 50.
-			if(thePhase > totalPhases)
+			// Only phases that exist report a first time.
+			if(thePhase >= totalPhases)
 				return false;
 			if(!firstTimeInPhases[thePhase])
 			{
@@ -245,18 +244,15 @@ namespace Norvitia
 
 		public static string SecondsToClockString(float secs, bool includeMilliseconds = false, bool includeHours = false, bool padMinutes = true, bool roundUp = false)
 		{
-			int hours = (int)(secs / 3600);
-			// Minutes are total minutes, not wrapped at 60, so with includeHours 3725s prints
-			// "1:62:05".
-			int minutes = (int)(secs / 60);
-             int seconds = (int)secs % 60;
-
+			// A fraction of a second counts as a whole one, carried into the minutes and hours.
 			if(roundUp)
-			{
-			    // Rounding up can yield 60 seconds, e.g. 59.5s prints "00:60".
-			    if(seconds > 0 || (secs % 60) > 0)
-			        seconds++;
-			}
+				secs = Mathf.CeilToInt(secs);
+
+			int hours = (int)(secs / 3600);
+			// Minutes are total minutes, wrapped at 60 when the hours are shown, so with
+			// includeHours 3725s prints "1:02:05".
+			int minutes = includeHours ? (int)(secs / 60) % 60 : (int)(secs / 60);
+             int seconds = (int)secs % 60;
 			
 			string hourString = string.Empty;
 			string minutesPadString = string.Empty;
@@ -285,9 +281,11 @@ namespace Norvitia
         public string GetClockString(bool onlyReturnUpdates = true, bool reverse = false, bool includeMilliseconds = false, bool includeHours = false, bool padMinutes = true, bool roundUp = false)
         {
             float elapsed = elapsedTime;
+            if(roundUp)
+                elapsed = Mathf.CeilToInt(elapsed);
 
             int hours = (int)(elapsed / 3600);
-            int minutes = (int)(elapsed / 60);
+            int minutes = includeHours ? (int)(elapsed / 60) % 60 : (int)(elapsed / 60);
             int seconds = (int)elapsed % 60;
 
             if(onlyReturnUpdates)
@@ -297,12 +295,6 @@ namespace Norvitia
                 if(seconds == lastSeconds)
                     return null;
                 lastSeconds = seconds;
-            }
-
-            if(roundUp)
-            {
-                if(seconds > 0 || (elapsed % 60) > 0)
-                    seconds++;
             }
 
 

@@ -114,8 +114,9 @@ public class Savegame {
 		
 		public int GetTime(int category, int level) {
 			if (category==-101) category=0; //tutorial
-			// Negative or out-of-range ids read as 0, the same as "no time stored".
-			if (category>=0 && level>=0 && category<times.GetLength(0) && level<times.GetLength(1)) {
+			// Negative or out-of-range ids, or a table not made yet, read as 0, the same as "no
+			// time stored".
+			if (times!=null && category>=0 && level>=0 && category<times.GetLength(0) && level<times.GetLength(1)) {
 				return times[category, level];
 			}
 			return 0;
@@ -323,9 +324,10 @@ public class Savegame {
 					resultString+=Globals.gameBehavior.storedCategories[i].categoryID.Trim()+",";
 					
 					// Each category's level count must not exceed the row width of 5 set in
-					// PrepareArray.
+					// PrepareArray. A category with no row in a table loaded from an older save
+					// is written with no times.
 					for (int k=0; k<Globals.gameBehavior.storedCategories[i].levels.Count; k++) {
-						resultString+=times[i,k]+",";
+						resultString+=(i<times.GetLength(0) ? times[i,k] : 0)+",";
 					}
 					
 				}
@@ -815,7 +817,7 @@ public class Savegame {
 		// With Highest, the most recent play date among the stores wins.
 		tmpDate = NorvitiaSave.GetInt("s.lastPlayedDate",0,saveType, NorvitiaSave.OverwriteWith.Highest);
 		if (tmpDate==0) {
-			installDate = System.DateTime.Now.Date;
+			lastPlayedDate = System.DateTime.Now.Date;
 		} else {
 			int tmpDay = tmpDate % 100;
 			tmpDate-=tmpDay;
