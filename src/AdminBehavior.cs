@@ -322,8 +322,8 @@ public class AdminBehavior : NorvitiaMonoBehaviour {
 		// The same configuration is reused for all three, with only the delay changed; each
 		// returned id is saved for the next cancel.
 		if( Globals.savegame.optionsEnableNotifications ) {
-			string theNotif = Globals.textManager.GetText( "notification weekly", String.Empty ).Replace( "#", "Word Search Epic" );
-			AndroidNotificationConfiguration nc = new AndroidNotificationConfiguration( (long) weeklyNotifTime.TotalSeconds, "Word Search Epic", theNotif, theNotif );
+			string theNotif = Globals.textManager.GetText( "notification weekly", String.Empty ).Replace( "#", Globals.GAMENAME );
+			AndroidNotificationConfiguration nc = new AndroidNotificationConfiguration( (long) weeklyNotifTime.TotalSeconds, Globals.GAMENAME, theNotif, theNotif );
 			nc.extraData = "notification weekly";
 			nc.sound = false;
 			nc.vibrate = false;
@@ -385,18 +385,18 @@ public class AdminBehavior : NorvitiaMonoBehaviour {
 	/// differs; the marker is set afterwards in every case, so it shows at most once.
 	/// </summary>
 	void ProcessNewsMessage() {
-		if( NorvitiaPlatform.HasUpdateMessage() && !Globals.savegame.firstLaunch && Globals.savegame.shownUpdateMessage != "i" ) {
+		if( NorvitiaPlatform.HasUpdateMessage() && !Globals.savegame.firstLaunch && Globals.savegame.shownUpdateMessage != Globals.UPDATE_VERSION ) {
 			string theMessage; 
 			if( Globals.savegame.xeno ) {
-				theMessage = "^cFF0FNew in this version:^cFFFF\n\n- 100 new free hard puzzles.\n\nEnjoy!";
+				theMessage = Globals.UPDATE_MESSAGE;
 			} else {
-				theMessage = "^cFF0FNew in this version:^cFFFF\n\n- 100 new free hard puzzles.\n\nEnjoy!";
+				theMessage = Globals.UPDATE_MESSAGE_FREE;
 			}
 			if( kTools.IsValidString( theMessage, 5 ) ) {
 				Globals.messageBoxBehavior.Show( MessageBoxBehaviour.MSGBOX_TYPE.OK, theMessage, Globals.textManager.GetText( "OK" ) );
 			}
 		}
-		Globals.savegame.shownUpdateMessage = "i";
+		Globals.savegame.shownUpdateMessage = Globals.UPDATE_VERSION;
 	}
 
 	void UpdateKeys() {
@@ -468,8 +468,9 @@ public class AdminBehavior : NorvitiaMonoBehaviour {
 	}
 
 	void OnOnlineOptionsReturn( bool success ) {
-		// Versions at or above 19 must update; confirming the box quits the app.
-		if( OnlineOptions.forceUpdateVersion >= 19 ) {
+		// The feed forces an update on builds whose version code is at or below forceUpdateVersion;
+		// confirming the box quits the app.
+		if( OnlineOptions.forceUpdateVersion >= Globals.VERSIONCODE ) {
 			Globals.messageBoxBehavior.Show( MessageBoxBehaviour.MSGBOX_TYPE.OK, Globals.textManager.GetText( "MUST UPGRADE GAME" ), Globals.textManager.GetText( "OK" ), String.Empty, OnMustUpgradeGameOK );
 		}
 	}

@@ -55,7 +55,7 @@ public class GoalBehavior : NorvitiaMonoBehaviour
         this.AddGoal(20, "COMPLETE 3 DAILY PUZZLES ROW", "grp.wse.dailyrow3", 5, 3, true);
         this.AddGoal(21, "COMPLETE 7 DAILY PUZZLES ROW", "grp.wse.dailyrow7", 10, 7, true);
 
-        this.Load("s.goals.", NorvitiaSave.SaveType.Local);
+        this.Load(Savegame.GoalSaveStringPrefix, NorvitiaSave.SaveType.Local);
     }
 
     public void ReportGoalsToGameservice()

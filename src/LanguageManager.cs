@@ -10,7 +10,7 @@ public class LanguageManager {
     /// <summary>
     /// Starts at int.MaxValue so the first language id read always becomes the minimum.
     /// </summary>
-    int firstID                 = 2147483647;
+    int firstID                 = int.MaxValue;
     int currentLanguage         = -1;
     public List<GuiAnchor> listGuiAnchor = new List<GuiAnchor>();
     LanguageData[] languages    = new LanguageData[] {

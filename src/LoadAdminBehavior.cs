@@ -10,7 +10,7 @@ public class LoadAdminBehavior : MonoBehaviour {
 	/// Runs the boot only once per session and never when Scene Main itself is opened directly.
 	/// </summary>
 	void	Awake() {
-		if ( Globals.HasRunInit == true || ( SceneManager.GetActiveScene().name.Equals("Scene Main")) ){
+		if ( Globals.HasRunInit == true || ( SceneManager.GetActiveScene().name.Equals(Globals.SCENE_MAIN)) ){
 			return;
 		}
 		Globals.loadAdminBehavior	= this;
@@ -20,14 +20,14 @@ public class LoadAdminBehavior : MonoBehaviour {
 		Screen.fullScreen	= false;
 
 		// tk2d graphics size selection  
-		string suffix	= "1x";
+		string suffix	= Globals.TK2DSYSTEM_1X;
 
 		// Uses 2x graphics only when the shorter screen side is at least 720 px and the GPU
 		// accepts 4096 textures; any failure keeps 1x.
 		try {
 			if (Mathf.Min(CameraGame.pixelWidth, CameraGame.pixelHeight) >= 720) {
 				if (SystemInfo.maxTextureSize >= 4096) {
-					suffix	= "2x";
+					suffix	= Globals.TK2DSYSTEM_2X;
 				}
 			}
 		}
@@ -48,7 +48,7 @@ public class LoadAdminBehavior : MonoBehaviour {
 	}
 
 	private	void	LoadLevel() {
-		SceneManager.LoadSceneAsync("Scene Main");
+		SceneManager.LoadSceneAsync(Globals.SCENE_MAIN);
 	}
 
 	public	void	MainInit() {

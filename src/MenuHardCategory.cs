@@ -40,7 +40,7 @@ public class MenuHardCategory : MenuBaseBehavior
             for (int i = 0; i < (indexToEndAt - indexToStartFrom); i++)
             {
                 // Stops at 900 hard levels, the same cap MenuHardPuzzles uses for its pack labels.
-                if ((indexToStartFrom + i - 1) >= 900) break;
+                if ((indexToStartFrom + i - 1) >= Globals.NumHardLevels) break;
 
                 Transform spawnTrans = poolLevels.Spawn(prefabPuzzleItem);
                 LevelItemBehavior levelItem = spawnTrans.gameObject.GetComponent<LevelItemBehavior>();
@@ -61,7 +61,7 @@ public class MenuHardCategory : MenuBaseBehavior
                 levelItem.textItem.text = Globals.textManager.GetText("PUZZLE ITEM", string.Empty).Replace("#", (indexToStartFrom + i).ToString());
                 // The stored time is shown as a clock string; an unplayed level has time 0 and
                 // reads --:-- instead.
-                int bestTime = Globals.savegame.storedLevelTimesHard.GetTime(-101, indexToStartFrom - 1 + i);
+                int bestTime = Globals.savegame.storedLevelTimesHard.GetTime(GameBehavior.HardLevelCategory, indexToStartFrom - 1 + i);
                 levelItem.textTime.text = Globals.textManager.GetText("PUZZLE TIME", string.Empty).Replace("#", bestTime > 0 ? Norvitia.KTimer.SecondsToClockString(bestTime, false, false, false, false) : "--:--");
                 // index is 0-based, one less than the number shown, and is what
                 // OnClickedPuzzleItem passes on.
@@ -96,7 +96,7 @@ public class MenuHardCategory : MenuBaseBehavior
     {
         Globals.menuAdminBehavior.StartTransition(MenuAdminBehavior.MenuType.Gameplay, 0.0f);
         Globals.menuAdminBehavior.HideTopMenu();
-        Globals.gameBehavior.StartNewStoredGame(-101, index);
+        Globals.gameBehavior.StartNewStoredGame(GameBehavior.HardLevelCategory, index);
     }
 
     public override void OnBackButtonPressed()

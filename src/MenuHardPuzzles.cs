@@ -34,7 +34,7 @@ public class MenuHardPuzzles : MenuBaseBehavior
                 toggleShowWords.IsOn = !Globals.savegame.showAnswerWordsHard;
 
                 // 900 levels in packs of 100 gives 9 pack buttons.
-                int count = Mathf.CeilToInt((float)900 / (float)LevelsInSubgroup);
+                int count = Mathf.CeilToInt((float)Globals.NumHardLevels / LevelsInSubgroup);
                 if (count == 0) count = 1;
 
                 if (poolCategories != null && poolCategories.Count > 0)
@@ -57,7 +57,7 @@ public class MenuHardPuzzles : MenuBaseBehavior
                     beh.trans.localPosition = new Vector3(0.0f, -((i + 1) * height));
                     int levelIndexStart = subIndex * Globals.LevelsPerPack + 1;
                     int levelIndexEnd = levelIndexStart + Globals.LevelsPerPack - 1;
-                    if (levelIndexEnd > 900) levelIndexEnd = 900;
+                    if (levelIndexEnd > Globals.NumHardLevels) levelIndexEnd = Globals.NumHardLevels;
                     beh.textItem.text = Globals.textManager.GetText("HARD LEVELS", string.Empty).Replace("#", levelIndexStart + " - " + levelIndexEnd);
                     beh.index = subIndex;
                     subIndex++;

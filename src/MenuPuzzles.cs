@@ -99,7 +99,7 @@ public class MenuPuzzles : MenuBaseBehavior
                 
                 catItemBehavior.trans.localPosition = new Vector3(0.0f, 0.0f);
                 
-                catItemBehavior.index = -100;
+                catItemBehavior.index = GameBehavior.DailyPuzzleCategory;
                 catItemBehavior.imageBackground.color = kTools.RGBA(60, 60, 60, 255);
                 
                 itemDailyPuzzle = catItemBehavior;
@@ -120,14 +120,14 @@ public class MenuPuzzles : MenuBaseBehavior
 
                 catItemBehavior.trans.localPosition = new Vector3(0.0f, -(buttonHeight * 1.0f));
 
-                catItemBehavior.index = -101;
+                catItemBehavior.index = GameBehavior.HardLevelCategory;
                 catItemBehavior.imageBackground.color = kTools.RGBA(60, 60, 60, 255);
 
                 {
                     float amountDone = 0;
                     // Counts the levels completed in both modes of "PZ HARDLEVELS" over indices -1
                     // through 899. The result is divided by 15 * 120 = 1800.
-                    for (int ld = -1; ld < 900; ld++)
+                    for (int ld = -1; ld < Globals.NumHardLevels; ld++)
                     {
                         if (Globals.savegame.SetLevelAsCompleted("PZ HARDLEVELS", ld, true, false))
                         {
@@ -319,7 +319,7 @@ public class MenuPuzzles : MenuBaseBehavior
     public void OnClickedCategoryButton(int index)
     {
         // -100 and -101 are the reserved indices given to the daily and hard buttons in MakeMenu.
-        if (index == -100)
+        if (index == GameBehavior.DailyPuzzleCategory)
         {
             Globals.menuAdminBehavior.StartTransition(MenuAdminBehavior.MenuType.Gameplay, 0f);
             Globals.menuAdminBehavior.HideTopMenu();
@@ -328,9 +328,9 @@ public class MenuPuzzles : MenuBaseBehavior
 
             Debug.Log("Today's daily: " + todaysPuzzleIndex);
 
-            Globals.gameBehavior.StartNewStoredGame(-100, todaysPuzzleIndex);
+            Globals.gameBehavior.StartNewStoredGame(GameBehavior.DailyPuzzleCategory, todaysPuzzleIndex);
         }
-        else if (index == -101)
+        else if (index == GameBehavior.HardLevelCategory)
         {
             Globals.menuAdminBehavior.StartTransition(MenuAdminBehavior.MenuType.HardPuzzles, 0f);
         }

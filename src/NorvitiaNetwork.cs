@@ -412,9 +412,9 @@ public class NorvitiaNetwork : MonoBehaviour
                 OnlineOptions.ProcessText(optionsFile);
             }
 
-            // The update check fires once per new value. Because of 19 < updatecheck, only values
-            // above 19 ever show the message.
-            if (OnlineOptions.updatecheck > 1 && 19 < OnlineOptions.updatecheck && Globals.savegame.lastUpdateCheck != OnlineOptions.updatecheck)
+            // The update check fires once per new value. Only values above this build's version
+            // code show the message.
+            if (OnlineOptions.updatecheck > 1 && Globals.VERSIONCODE < OnlineOptions.updatecheck && Globals.savegame.lastUpdateCheck != OnlineOptions.updatecheck)
             {
                 Globals.savegame.lastUpdateCheck = OnlineOptions.updatecheck;
 

@@ -27,8 +27,8 @@ public class NorvitiaPlatform
 
     public static PlatformType platformType = PlatformType.GooglePlay;
     private bool allowChangeOfFramerate = false;
-    public float OriginalScreenWidth = 640f;
-    public float OriginalScreenHeight = 960f;
+    public float OriginalScreenWidth = Globals.StandardWidth;
+    public float OriginalScreenHeight = Globals.StandardHeight;
     public float AdHeight = 100f;
 
     /// <summary>

@@ -375,7 +375,7 @@ public class NorvitiaSaveManager
 		Globals.savegame._Load( saveType);
 		OnlineOptions._Load();
 		Globals.dailyManager.Load("s",saveType);
-		if( Globals.goalBehavior != null) { Globals.goalBehavior.Load( "s.goals.",saveType); }
+		if( Globals.goalBehavior != null) { Globals.goalBehavior.Load( Savegame.GoalSaveStringPrefix,saveType); }
 
 	}
 	

@@ -97,10 +97,10 @@ public class Savegame {
 		}
 		
 		public void StoreTime(int category, int level, int seconds) {
-			// The array is sized lazily on first use. Category -101 (tutorial) prepares the
-			// one-row hard layout, then maps to row 0.
-			if (!PrepareArray(category==-101)) return; 
-			if (category==-101) category=0; //tutorial
+			// The array is sized lazily on first use. The hard-level category prepares the one-row
+			// hard layout, then maps to row 0.
+			if (!PrepareArray(category==GameBehavior.HardLevelCategory)) return; 
+			if (category==GameBehavior.HardLevelCategory) category=0;
 			if (category>=times.GetLength(0) || level>=times.GetLength(1)) {
 				Debug.Log("StoredLevelTimes.StoreTime error: Category or Level id too large: "+category+", "+level);
 				return;
@@ -113,7 +113,7 @@ public class Savegame {
 		}
 		
 		public int GetTime(int category, int level) {
-			if (category==-101) category=0; //tutorial
+			if (category==GameBehavior.HardLevelCategory) category=0;
 			// Negative or out-of-range ids, or a table not made yet, read as 0, the same as "no
 			// time stored".
 			if (times!=null && category>=0 && level>=0 && category<times.GetLength(0) && level<times.GetLength(1)) {
@@ -623,13 +623,13 @@ public class Savegame {
 	public SavedGameplay savedGameplay;
 	
 	/// <summary>
-	/// Categories -100 and -101 count as a saved game even with a negative level. A custom game
+	/// The daily and hard-level categories count as a saved game even with a negative level. A custom game
 	/// needs a string of valid length 5.
 	/// </summary>
 	public bool HasGameplaySave() {
 		if (savedGameplay.categoryID>=0 && savedGameplay.levelID>=0) {
 			return true;
-		} else if (savedGameplay.categoryID==-100 || savedGameplay.categoryID==-101) {
+		} else if (savedGameplay.categoryID==GameBehavior.DailyPuzzleCategory || savedGameplay.categoryID==GameBehavior.HardLevelCategory) {
 			return true;
 		} else if (savedGameplay.isCustomGame && savedGameplay.savedCustomGame.IsValidString(5)) {
 			return true;
@@ -744,7 +744,7 @@ public class Savegame {
 		// from local storage only. The ad time defaults to now when missing.
 		lastShownFullscreenAd=NorvitiaSave.GetFloat("s.lastShownFullscreenAd",Globals.GetDateTimeNowAsSecs(),NorvitiaSave.SaveType.Local);
 		
-		lastUpdateCheck=NorvitiaSave.GetInt("s.lastUpdateCheck",19,NorvitiaSave.SaveType.Local);
+		lastUpdateCheck=NorvitiaSave.GetInt("s.lastUpdateCheck",Globals.VERSIONCODE,NorvitiaSave.SaveType.Local);
 		
 		groupShowAds=NorvitiaSave.GetInt("s.groupShowAds",1,saveType);
 		
@@ -753,7 +753,7 @@ public class Savegame {
 		androidWeeklyNotificationId14=NorvitiaSave.GetInt("s.androidWeeklyNotificationId14",-1,NorvitiaSave.SaveType.Local);
 		androidDailyNotificationId=NorvitiaSave.GetInt("s.androidDailyNotificationId",-1,NorvitiaSave.SaveType.Local);
 		
-		shownUpdateMessage=NorvitiaSave.GetString("s.shownUpdateMessage","i",NorvitiaSave.SaveType.Local);
+		shownUpdateMessage=NorvitiaSave.GetString("s.shownUpdateMessage",Globals.UPDATE_VERSION,NorvitiaSave.SaveType.Local);
 		bsSelectedCategories.LoadSaveString(NorvitiaSave.GetString("s.bits.bsSelectedCategories",string.Empty,NorvitiaSave.SaveType.Local));
 		
 		firstLaunch=NorvitiaSave.GetBool("s.firstLaunch",true,saveType);
