@@ -55,8 +55,7 @@ public class MenuCategory : MenuBaseBehavior {
 				item.textTime.text	= Globals.textManager.GetText("PUZZLE TIME").Replace("#", bestTime > 0 ? Norvitia.KTimer.SecondsToClockString(bestTime) : "--:--");
 				item.index	= num;
 
-				Color	colBackground	= new Color(0f, 0f, 0f, 0f);
-				item.imageBackground.color	= colBackground;
+				item.imageBackground.color	= new Color(0f, 0f, 0f, 0f);
 			}
 			textCategoryHeader.text	= Globals.textManager.GetText(Globals.gameBehavior.storedCategories[indexCat].categoryID.Trim());
 		}

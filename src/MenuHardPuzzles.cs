@@ -78,7 +78,7 @@ public class MenuHardPuzzles : MenuBaseBehavior
 
                     // IMPORTANT, we now need both stars in hard mode, so now we can only get 99% instead of 100% completion
                     // this is not pretty, but since this class is to specific to be generic, it will be okay
-                    percentageCompletion = percentageCompletion / (float)(LevelsInSubgroup * 2) * 100.0f; // 200
+                    percentageCompletion = percentageCompletion / (LevelsInSubgroup * 2) * 100.0f; // 200
                     // Each level gives up to two points, so 200 per pack; 199 points is 99.5%,
                     // which rounds up to 100, so it is held at 99 until every star is earned.
                     if (Mathf.CeilToInt(percentageCompletion) == LevelsInSubgroup && percentageCompletion < 100.0f) percentageCompletion = 99.0f;

@@ -118,7 +118,7 @@ public class MenuPuzzles : MenuBaseBehavior
 
                 buttonHeight = catItemBehavior.GetComponent<tk2dSlicedSprite>().dimensions.y;
 
-                catItemBehavior.trans.localPosition = new Vector3(0.0f, -(buttonHeight * 1.0f));
+                catItemBehavior.trans.localPosition = new Vector3(0.0f, -buttonHeight);
 
                 catItemBehavior.index = GameBehavior.HardLevelCategory;
                 catItemBehavior.imageBackground.color = kTools.RGBA(60, 60, 60, 255);

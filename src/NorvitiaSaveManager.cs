@@ -165,10 +165,10 @@ public class NorvitiaSave
 			}
 		
 			if( item.Value is long) {
-				value = (float)((long)item.Value);
+				value = (long)item.Value;
 			}
 			if( item.Value is int) {
-				value = (float)((int)item.Value);
+				value = (int)item.Value;
 			}
 			if( item.Value is double) {
 				value = (float)((double)item.Value);
@@ -305,9 +305,9 @@ public class NorvitiaSave
 		// we're overwriting in some way
 		switch( overwritewWith) {
 		case OverwriteWith.Highest:
-				return value || localValue ? true : false;
+				return value || localValue;
 		case OverwriteWith.Lowest:
-				return value && localValue ? true : false;
+				return value && localValue;
 		case OverwriteWith.CurrentSavetype:
 		default:
 				// already ok

@@ -180,7 +180,7 @@ namespace Norvitia
 		public float GetPercentage()
 		{
 			// A zero-length phase divides to Infinity or NaN and is reported as complete (1).
-			float val = elapsedTime / phases[currentPhase];;		
+			float val = elapsedTime / phases[currentPhase];		
 			if(float.IsInfinity(val) || float.IsNaN(val))
 				val = 1f;			
 			return val;
