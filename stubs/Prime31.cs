@@ -5,14 +5,6 @@ using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
 
-namespace P31RestKit
-{
-    // The game imports this namespace but uses nothing from it; a namespace needs one type to exist.
-    internal static class Placeholder
-    {
-    }
-}
-
 namespace Prime31
 {
     public static class Json

@@ -377,11 +377,3 @@ namespace UnityEngine.SocialPlatforms
         void Authenticate(Action<bool> callback);
     }
 }
-
-namespace UnityEngine.SocialPlatforms.GameCenter
-{
-    // Only here so the game's using directive resolves; there is no Game Center.
-    public class GameCenterPlatform
-    {
-    }
-}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Text.RegularExpressions;
-using P31RestKit;
 
 namespace Norvitia 
 {
