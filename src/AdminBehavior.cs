@@ -256,37 +256,37 @@ public class AdminBehavior : NorvitiaMonoBehaviour {
 	/// no case create nothing.
 	/// </summary>
 	public void SpawnPlatformBehavior() {
-		GameObject ggo = null;
+		GameObject go = null;
 		
 		switch( NorvitiaPlatform.platformType ) {
 
 		case NorvitiaPlatform.PlatformType.iOS:
-			ggo = Instantiate( prefabPlatformIOS ).gameObject;
+			go = Instantiate( prefabPlatformIOS ).gameObject;
 			break;
 		case NorvitiaPlatform.PlatformType.GooglePlay:
-			ggo = Instantiate( prefabPlatformGooglePlay ).gameObject;
+			go = Instantiate( prefabPlatformGooglePlay ).gameObject;
 			break;
 
         case NorvitiaPlatform.PlatformType.PC:
-            ggo = Instantiate( prefabPlatformDesktop ).gameObject;
+            go = Instantiate( prefabPlatformDesktop ).gameObject;
             break;
 
 		case NorvitiaPlatform.PlatformType.Amazon:
 		case NorvitiaPlatform.PlatformType.AmazonUnderground:
-			ggo = Instantiate( prefabPlatformAmazon ).gameObject;
+			go = Instantiate( prefabPlatformAmazon ).gameObject;
 			break;
 
         case NorvitiaPlatform.PlatformType.MacAppStore:
-            ggo = Instantiate(prefabPlatformMac).gameObject;
+            go = Instantiate(prefabPlatformMac).gameObject;
             break;
 
         case NorvitiaPlatform.PlatformType.WindowsUniversal:
-            ggo = Instantiate(prefabPlatformWindowsUniversal).gameObject;
+            go = Instantiate(prefabPlatformWindowsUniversal).gameObject;
             break;
 		}
 
-		if( ggo != null ) {
-			DontDestroyOnLoad( ggo );
+		if( go != null ) {
+			DontDestroyOnLoad( go );
 		}
 	}
 

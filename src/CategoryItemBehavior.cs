@@ -52,9 +52,9 @@ public class CategoryItemBehavior : NorvitiaMonoBehaviour {
 		Vector3 distToCover = Globals.GetMousePosition( 0f ) - downPosition;
 		// Converts MOVE_LENGTH to screen pixels by the ratio of pixel height to visible world
 		// height, so the tap tolerance stays the same at any resolution.
-		float unitsPerSprite = Globals.adminBehavior.gameCamera.pixelHeight /
+		float ratioUnityToTk2d = Globals.adminBehavior.gameCamera.pixelHeight /
 			Globals.adminBehavior.tkCamera.ScreenExtents.height;
-		if( Mathf.Abs( distToCover.x ) < MOVE_LENGTH * unitsPerSprite && Mathf.Abs( distToCover.y ) < MOVE_LENGTH * unitsPerSprite ) {
+		if( Mathf.Abs( distToCover.x ) < MOVE_LENGTH * ratioUnityToTk2d && Mathf.Abs( distToCover.y ) < MOVE_LENGTH * ratioUnityToTk2d ) {
 			if( Globals.menuAdminBehavior.currentMenu == MenuAdminBehavior.MenuType.HardPuzzles ) {
 				Globals.menuHardPuzzles.OnClickedCategoryButton( index );
 			} else {

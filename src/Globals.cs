@@ -134,18 +134,18 @@ public static class Globals
             return System.DateTime.Now;
         else
         {
-            System.DateTime defaultBirthday = System.DateTime.Now;
+            System.DateTime theDate = System.DateTime.Now;
             try
             {
                 // Splits a yyyymmdd integer, e.g. 20240315 gives year 2024, month 3, day 15; an
                 // impossible month or day throws and falls back to the current date.
-                defaultBirthday = new System.DateTime(date / 10000, (date / 100) % 100, date % 100);
+                theDate = new System.DateTime(date / 10000, (date / 100) % 100, date % 100);
             }
             catch (System.Exception)
             {
                 
             }
-            return defaultBirthday;
+            return theDate;
         }
     }
 
@@ -181,7 +181,7 @@ public static class Globals
     /// <param name="url">URL.</param>
     public static string GetHttpsUrl(string url)
     {
-		string protocola = url;
+		string newUrl = url;
 		
 		if (string.IsNullOrEmpty(url))
 			return url;
@@ -190,19 +190,19 @@ public static class Globals
 		// https; Replace changes every occurrence, not just the scheme at the start.
 		if (NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.MacAppStore)
 		{
-            if (protocola.Contains("https://"))
+            if (newUrl.Contains("https://"))
 			{
-                protocola = protocola.Replace("https://", "http://");   
+                newUrl = newUrl.Replace("https://", "http://");   
 			}            
 		}
 		else
 		{
-            if (protocola.Contains("http://"))
+            if (newUrl.Contains("http://"))
 			{
-                protocola = protocola.Replace("http://", "https://");   
+                newUrl = newUrl.Replace("http://", "https://");   
 			}            
 		}
 		
-		return protocola;
+		return newUrl;
 	}
 }

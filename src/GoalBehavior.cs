@@ -196,7 +196,7 @@ public class GoalBehavior : NorvitiaMonoBehaviour
     /// </summary>
     public int ProcessCompletedGoals()
     {
-        int removedFromStar = 0;
+        int awardedStars = 0;
 
         for (int i = 0; i < this.goals.Count; i++)
         {
@@ -205,7 +205,7 @@ public class GoalBehavior : NorvitiaMonoBehaviour
                 if (this.goals[i].CheckJustCompleted())
                 {
                     Globals.savegame.score += this.goals[i].starReward;
-                    removedFromStar += this.goals[i].starReward;
+                    awardedStars += this.goals[i].starReward;
                     this.goals[i].SetObtained();
 
                     this.RegisterNewBanner(this.goals[i]);
@@ -213,12 +213,12 @@ public class GoalBehavior : NorvitiaMonoBehaviour
             }
         }
 
-        if (removedFromStar > 0)
+        if (awardedStars > 0)
         {
-            this.RegisterNewStars(removedFromStar);
+            this.RegisterNewStars(awardedStars);
         }
 
-        return removedFromStar;
+        return awardedStars;
     }
 
     /// <summary>
@@ -227,11 +227,11 @@ public class GoalBehavior : NorvitiaMonoBehaviour
     /// </summary>
     public void RegisterNewStars(int newStars)
     {
-        int score = newStars;
+        int awardedStars = newStars;
 
-        while (score > 0)
+        while (awardedStars > 0)
         {
-            score = 0;
+            awardedStars = 0;
 
             for (int i = 0; i < this.starGoals.Count; i++)
             {
@@ -239,7 +239,7 @@ public class GoalBehavior : NorvitiaMonoBehaviour
 
                 if (this.starGoals[i].CheckJustCompleted())
                 {
-                    score += this.starGoals[i].starReward;
+                    awardedStars += this.starGoals[i].starReward;
                     Globals.savegame.score += this.starGoals[i].starReward;
                     this.starGoals[i].SetObtained();
                     this.RegisterNewBanner(this.starGoals[i]);

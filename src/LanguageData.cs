@@ -12,9 +12,9 @@ public class LanguageData {
     public LanguageData () {
     }
 
-    public LanguageData (int id, string nname, string stringNme) {
+    public LanguageData (int id, string theNativeName, string theStringName) {
         langID        = id;
-        nativeName    = nname;
-        stringName    = stringNme;
+        nativeName    = theNativeName;
+        stringName    = theStringName;
     }
 }

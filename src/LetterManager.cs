@@ -52,10 +52,10 @@ public class LetterManager
     /// </summary>
     public void SetLetterPositions(int puzzleWidth, int puzzleHeight)
     {
-        float gameGameAreaInner = Globals.norvitiaPlatform.OriginalScreenWidth / 11f;
-        float gameGameAreaOuter = Globals.norvitiaPlatform.OriginalScreenWidth / 11f;
-        float gbl_letter_x = 0f;
-        float gbl_letter_y = 0f;
+        float cellWidth = Globals.norvitiaPlatform.OriginalScreenWidth / 11f;
+        float cellHeight = Globals.norvitiaPlatform.OriginalScreenWidth / 11f;
+        float letterX = 0f;
+        float letterY = 0f;
 
         float startX = 0;
         float startY = 0;
@@ -64,9 +64,9 @@ public class LetterManager
         // 58.18) / 2, about 87.
         if (Globals.gameBehavior.isSmallGame)
         {
-            startX = (Globals.norvitiaPlatform.OriginalScreenWidth - (8 * gameGameAreaInner)) / 2;
+            startX = (Globals.norvitiaPlatform.OriginalScreenWidth - (8 * cellWidth)) / 2;
             // Uses the width for Y too, so the vertical offset matches the horizontal one.
-            startY = (Globals.norvitiaPlatform.OriginalScreenWidth - (8 * gameGameAreaOuter)) / 2;
+            startY = (Globals.norvitiaPlatform.OriginalScreenWidth - (8 * cellHeight)) / 2;
         }
 
         // For each leter from (0, 0) to (10, 10)
@@ -74,22 +74,22 @@ public class LetterManager
         {
             for (int y = 0; y < this.letters.GetLength(1); y++)
             {
-                gbl_letter_x = Globals.norvitiaPlatform.OriginalScreenWidth / -2f;
+                letterX = Globals.norvitiaPlatform.OriginalScreenWidth / -2f;
 
-                gbl_letter_x += startX;
-                gbl_letter_x += (this.letters[x, y].gridX * gameGameAreaInner);
-                gbl_letter_x += (gameGameAreaInner / 2);
+                letterX += startX;
+                letterX += (this.letters[x, y].gridX * cellWidth);
+                letterX += (cellWidth / 2);
 
-                this.letters[x, y].trans.SetX(Mathf.RoundToInt(gbl_letter_x));
+                this.letters[x, y].trans.SetX(Mathf.RoundToInt(letterX));
 
-                gbl_letter_y = 0;
-                gbl_letter_y -= startY;
+                letterY = 0;
+                letterY -= startY;
 
                 // Subtracting 5 puts the middle of the 11 rows at y = 0, with row 0 at the top.
                 float theGridY = this.letters[x, y].gridY - 5f;
-                gbl_letter_y -= (theGridY * gameGameAreaOuter);
+                letterY -= (theGridY * cellHeight);
 
-                this.letters[x, y].trans.SetY(Mathf.RoundToInt(gbl_letter_y));
+                this.letters[x, y].trans.SetY(Mathf.RoundToInt(letterY));
             }
         }
     }

@@ -141,12 +141,12 @@ namespace Norvitia
 
                 int theSecondsFinal = theSeconds % 60;
 
-                string hourn = string.Empty;
+                string hourString = string.Empty;
                 // Hours are shown only when non-zero and are not zero-padded.
                 if (theHours > 0)
-                    hourn = theHours + ":";
+                    hourString = theHours + ":";
 
-                strTime = hourn + theMinutes.ToString("00") + ":" + theSecondsFinal.ToString("00");
+                strTime = hourString + theMinutes.ToString("00") + ":" + theSecondsFinal.ToString("00");
             }
             return strTime;
         }
