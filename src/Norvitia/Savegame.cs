@@ -623,8 +623,8 @@ public class Savegame {
 	public SavedGameplay savedGameplay;
 	
 	/// <summary>
-	/// The daily and hard-level categories count as a saved game even with a negative level. A custom game
-	/// needs a string of valid length 5.
+	/// The daily and hard-level categories count as a saved game even with a negative level. A
+	/// custom game needs a string of valid length 5.
 	/// </summary>
 	public bool HasGameplaySave() {
 		if (savedGameplay.categoryID>=0 && savedGameplay.levelID>=0) {
